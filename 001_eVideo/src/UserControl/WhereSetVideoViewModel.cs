@@ -3,7 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 using EControl.Controls;
 using eVideo.Data;
 using eVideo.Server;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Server.Services;
 using eVideo.Tools.Extension;

@@ -5,7 +5,7 @@ using eVideo.Data.Enum.Base;
 using eVideo.MediaCenter;
 using HandyControl.Controls;
 using SqlSugar;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper;

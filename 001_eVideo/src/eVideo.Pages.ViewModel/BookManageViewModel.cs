@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Windows;
 using eVideo.Data.Enum;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using HandyControl.Controls;
 using SqlSugar;

@@ -1,7 +1,7 @@
 using System.Windows.Input;
 using System.Windows;
 using eVideo.Data;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper;

@@ -6,7 +6,7 @@ using eVideo.Data;
 using eVideo.Data.Enum.Base;
 using eVideo.MediaCenter;
 using eVideo.Pages;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Base;
 using eVideo.Tools.Extension;

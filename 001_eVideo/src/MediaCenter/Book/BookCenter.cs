@@ -24,7 +24,7 @@ using eVideo.Tools;
 using CommunityToolkit.Mvvm.Input;
 using eVideo.Unit;
 using System.Web;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using SqlSugar;
 using System.Text;
 using Encoding = System.Text.Encoding;

@@ -18,7 +18,7 @@ using System.Collections.ObjectModel;
 using System.Text.Encodings.Web;
 using System.Text.Unicode;
 using CommunityToolkit.Mvvm.ComponentModel;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.UserControl;
 using System.Collections;
 namespace eVideo.MediaCenter;

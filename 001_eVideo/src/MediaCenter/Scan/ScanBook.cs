@@ -1,7 +1,7 @@
 using eVideo.Data;
 using eVideo.Data.Enum.Base;
 using eVideo.Server;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.LiteDb;
 using eVideo.Server.Models;
 using eVideo.Tools;

@@ -10,7 +10,7 @@ namespace eVideo.ViewModel
     using CommunityToolkit.Mvvm.ComponentModel;
     using CommunityToolkit.Mvvm.Input;
     using System.Windows.Threading;
-    using eVideo.Server.Db;
+    using static eVideo.Server.Db;
     using System;
     using eVideo.Server.Models;
     using eVideo.Server.Services.Task.VideoInfoTask;

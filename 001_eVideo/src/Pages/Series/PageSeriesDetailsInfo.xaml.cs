@@ -6,7 +6,7 @@ using eVideo.Data.Config;
 using System.Windows.Controls;
 using HandyControl.Controls;
 using eVideo.Server.Models;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Data.Global;
 using SqlSugar;
 using eVideo.Data.Theme;

@@ -9,7 +9,7 @@ namespace eVideo.Window.ViewModel
     using System.IO;
     using System.Linq;
     using System.Threading;
-    using eVideo.Server.Db;
+    using static eVideo.Server.Db;
     using eVideo.Server.Model;
     using eVideo.Server.Models;
     using eVideo.Tools.Extension;

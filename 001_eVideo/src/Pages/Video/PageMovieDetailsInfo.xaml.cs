@@ -4,7 +4,7 @@ using System.Windows.Input;
 using EControl.Controls.TabFrame.Interface;
 using eVideo.Data;
 using eVideo.Data.Enum.Base;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper;
 

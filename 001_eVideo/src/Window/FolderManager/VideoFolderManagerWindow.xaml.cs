@@ -21,7 +21,7 @@ using HandyControl.Properties.Langs;
 using eVideo.Server.Models;
 using eVideo.Data.Enum.TVShow;
 using eVideo.Server.Controls;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Data.Enum.Sort;
 using eVideo.Tools.Common;
 using eVideo.ViewModel;

@@ -1,9 +1,9 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using eVideo.Data.Enum.Base;
-using eVideo.Data.GlobalData;
+using eVideo.Data;
 using eVideo.MediaCenter;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper.PaginationPageJumpHelper;

@@ -1,4 +1,4 @@
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using System.Diagnostics;
 using System.IO;
 using System.Windows;

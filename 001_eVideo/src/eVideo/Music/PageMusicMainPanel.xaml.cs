@@ -2,7 +2,7 @@ using eVideo.Data;
 using eVideo.Data.Model;
 using eVideo.MediaCenter;
 using eVideo.Pages;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Helper;
 using eVideo.UserControl;

@@ -1,4 +1,4 @@
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Helper;
 using ScraperLib.Model.General.Object;

@@ -9,7 +9,7 @@ using System.Windows;
 using System.Windows.Input;
 using eVideo.Data;
 using eVideo.Db;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper;
 using eVideo.UserControl;

@@ -2,7 +2,7 @@ using ATL;
 using ATL.CatalogDataReaders;
 using eVideo.Data;
 using eVideo.Data.Model;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Server.Models.Json;
 using eVideo.Tools.Comparer;

@@ -1,6 +1,6 @@
 using eVideo.Data;
 using eVideo.Data.Enum.Base;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Helper;
 using HandyControl.Controls;

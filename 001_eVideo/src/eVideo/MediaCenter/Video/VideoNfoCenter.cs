@@ -4,7 +4,7 @@ using eVideo.NfoLib;
 using eVideo.NfoLib.Models;
 using eVideo.NfoLib.Models.Abstract;
 using eVideo.Pages.Data;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Server.Models.Json;
 using eVideo.Tools.Extension;

@@ -1,5 +1,5 @@
 using eVideo.Data;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.UserControl.Dialogs.Controls;
 using eVideo.ViewModel;

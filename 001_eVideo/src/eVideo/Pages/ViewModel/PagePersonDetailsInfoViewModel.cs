@@ -3,7 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 using eVideo.Data;
 using eVideo.Data.Enum.Base;
 using eVideo.MediaCenter;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper.PaginationPageJumpHelper;

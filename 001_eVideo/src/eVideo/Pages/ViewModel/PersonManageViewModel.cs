@@ -2,7 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using eVideo.Data.Enum.Base;
 using eVideo.Pages.Equipment;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Server.QueryHelper;
 using eVideo.Tools.Extension;

@@ -2,7 +2,7 @@ using eVideo.Controls;
 using eVideo.Data;
 using eVideo.Data.Enum.Base;
 using eVideo.MediaCenter;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using System;
 using System.Collections.Generic;

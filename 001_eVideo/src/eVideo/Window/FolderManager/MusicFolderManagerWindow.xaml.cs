@@ -2,7 +2,7 @@ using eVideo.Data;
 using eVideo.Data.Enum.Base;
 using eVideo.Data.Model;
 using eVideo.MediaCenter;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Comparer;
 using eVideo.Tools.Helper;

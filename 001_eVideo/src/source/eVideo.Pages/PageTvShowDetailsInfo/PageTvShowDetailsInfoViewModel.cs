@@ -9,7 +9,7 @@ using CommunityToolkit.Mvvm.Input;
 using eVideo.Data;
 using eVideo.Data.Enum.Base;
 using eVideo.MediaCenter;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Server.Models.Json;
 using eVideo.Tools.Extension;

@@ -4,7 +4,7 @@ using eVideo.Data.Enum.Base;
 using eVideo.Data.Model;
 using eVideo.Data;
 using eVideo.MediaCenter;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Helper;
 using eVideo.Tools;

@@ -1,6 +1,6 @@
 using eVideo.Data;
 using eVideo.MediaCenter;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Helper;
 using eVideo.UserControl;

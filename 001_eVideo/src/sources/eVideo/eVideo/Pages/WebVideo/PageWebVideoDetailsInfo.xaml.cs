@@ -2,7 +2,7 @@ using eVideo.Data;
 using eVideo.Data.Enum.Base;
 using eVideo.Data.Interface;
 using eVideo.Server.Common;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Server.Models.Json;
 using eVideo.Tools.Helper;

@@ -5,7 +5,7 @@ using eVideo.Data.Enum.Base;
 using eVideo.Data.Interface;
 using eVideo.MediaCenter;
 using eVideo.Server.Collections;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Server.Storage;
 using eVideo.Tools.Helper;

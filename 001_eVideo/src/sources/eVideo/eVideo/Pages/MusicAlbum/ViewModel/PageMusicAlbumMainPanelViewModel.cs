@@ -6,7 +6,7 @@ using eVideo.Data.Event;
 using eVideo.Data.Interface;
 using eVideo.MediaCenter;
 using eVideo.Server.Collections;
-using eVideo.Server.Db;
+using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper;
