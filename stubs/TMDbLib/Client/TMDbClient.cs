@@ -26,7 +26,7 @@ namespace TMDbLib.Client
             _apiKey = apiKey;
             _apiRoot = $"{(useSsl ? "https" : "http")}://{(string.IsNullOrWhiteSpace(baseUrl) ? "api.themoviedb.org" : baseUrl.TrimEnd('/'))}/3/";
             _serializer = serializer ?? TMDbJsonSerializer.Instance;
-            _http = new HttpClient(new HttpClientHandler { Proxy = proxy, UseProxy = proxy != null });
+            _http = new HttpClient(new HttpClientHandler { Proxy = proxy });
         }
 
         /// <summary>请求文字内容的语言，如 zh-CN</summary>

@@ -14,12 +14,11 @@ namespace ScraperLib.RestHttpClient
         private readonly object _locker = new();
 
         /// <summary>
-        /// 经 <see cref="Configuration.WebProxy"/> 访问网络
+        /// 经 <see cref="Configuration.WebProxy"/>（为 null 时经系统代理设置）访问网络
         /// </summary>
         public MyHttpClient() : this(new HttpClientHandler
         {
             Proxy = Configuration.WebProxy,
-            UseProxy = Configuration.WebProxy != null,
             AutomaticDecompression = DecompressionMethods.All,
         })
         {
