@@ -92,7 +92,7 @@ internal sealed class SugarUpdateable<T>(SqlSugarClient client, List<T> entities
     private readonly HashSet<string> _ignore = new(StringComparer.OrdinalIgnoreCase);
     private bool _ignoreNull, _ignoreDefault;
     private readonly SqlWhere _sql = new();
-    private readonly List<Func<T, bool>> _filters = new();
+    private readonly LambdaWhere<T> _lambdas = new();
 
     public IUpdateable<T> SetColumns(Expression<Func<T, bool>> columns)
     {
@@ -152,7 +152,7 @@ internal sealed class SugarUpdateable<T>(SqlSugarClient client, List<T> entities
 
     public IUpdateable<T> Where(Expression<Func<T, bool>> expression)
     {
-        _filters.Add(Lambda.Predicate(expression));
+        _lambdas.Add(expression);
         return this;
     }
 
@@ -166,13 +166,13 @@ internal sealed class SugarUpdateable<T>(SqlSugarClient client, List<T> entities
 
     public int ExecuteCommand() => Client.Database.Batch(() =>
     {
-        var hasWhere = _sql.Any || _filters.Count > 0;
+        var hasWhere = _sql.Any || _lambdas.Count > 0;
         if (_sets.Count > 0)
         {
             // 逐行赋值：右边按该行的值求出
             var rows = hasWhere || entities.Count == 0
-                ? Client.Load<T>(Info, _sql, _filters)
-                : entities.SelectMany(e => Client.Load<T>(Info, KeyWhere(e), [])).ToList();
+                ? Client.Load(Info, _sql, _lambdas)
+                : entities.SelectMany(e => Client.Load(Info, KeyWhere(e), new LambdaWhere<T>())).ToList();
             return rows.Sum(r => Update(_sets.Select(s => (s.Column, s.Column.ToDb(s.Value(r.Entity)))), "rowid = @rid", P("@rid", r.RowId)));
         }
         var total = 0;
@@ -182,7 +182,7 @@ internal sealed class SugarUpdateable<T>(SqlSugarClient client, List<T> entities
             if (!hasWhere)
                 total += Update(sets, $"\"{Key.Name}\" = @key", P("@key", Key.DbValue(entity)));
             else
-                foreach (var (rowId, _) in Client.Load<T>(Info, _sql, _filters))
+                foreach (var (rowId, _) in Client.Load(Info, _sql, _lambdas))
                     total += Update(sets, "rowid = @rid", P("@rid", rowId));
         }
         return total;
@@ -223,11 +223,11 @@ internal sealed class SugarInsertable<T>(SqlSugarClient client, T entity) : Suga
 
 internal sealed class SugarDeleteable<T>(SqlSugarClient client, T entity, bool byEntity) : SugarCommand<T>(client), IDeleteable<T>
 {
-    private readonly List<Func<T, bool>> _filters = new();
+    private readonly LambdaWhere<T> _lambdas = new();
 
     public IDeleteable<T> Where(Expression<Func<T, bool>> expression)
     {
-        _filters.Add(Lambda.Predicate(expression));
+        _lambdas.Add(expression);
         return this;
     }
 
@@ -235,9 +235,9 @@ internal sealed class SugarDeleteable<T>(SqlSugarClient client, T entity, bool b
     {
         if (byEntity)
             return Client.Database.Execute($"DELETE FROM {Table} WHERE \"{Key.Name}\" = @key", [P("@key", Key.DbValue(entity))]);
-        if (_filters.Count == 0)
+        if (_lambdas.Count == 0)
             return Client.Database.Execute($"DELETE FROM {Table}");
-        var rows = Client.Load(Info, new SqlWhere(), _filters);
+        var rows = Client.Load(Info, new SqlWhere(), _lambdas);
         return Client.Database.Batch(() => rows.Sum(r => Client.Database.Execute($"DELETE FROM {Table} WHERE rowid = @rid", [P("@rid", r.RowId)])));
     }
 }

@@ -17,6 +17,7 @@ public class EntityInfo
     public Type Type { get; private set; }
 
     internal List<ColumnMap> Columns { get; } = new();
+    private readonly Dictionary<string, ColumnMap> _byName = new(StringComparer.OrdinalIgnoreCase);
     internal ColumnMap Key => Columns.FirstOrDefault(c => c.IsPrimaryKey) ?? Columns.FirstOrDefault(c => c.IsIdentity);
 
     internal static EntityInfo Of(Type type) => Cache.GetOrAdd(type, t =>
@@ -36,13 +37,13 @@ public class EntityInfo
                 continue; // ICommand 等不可存储的属性
             info.Columns.Add(new ColumnMap(p, a));
         }
+        foreach (var c in info.Columns) info._byName.TryAdd(c.Property.Name, c);
+        foreach (var c in info.Columns) info._byName[c.Name] = c; // 列名优先
         return info;
     });
 
     /// <summary>按列名或属性名（不分大小写）找列</summary>
-    internal ColumnMap Find(string name) =>
-        Columns.FirstOrDefault(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase))
-        ?? Columns.FirstOrDefault(c => string.Equals(c.Property.Name, name, StringComparison.OrdinalIgnoreCase));
+    internal ColumnMap Find(string name) => _byName.GetValueOrDefault(name);
 
     internal ColumnMap Require(string name) =>
         Find(name) ?? throw new ArgumentException($"{EntityName} 没有列 {name}");

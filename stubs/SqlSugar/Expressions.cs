@@ -80,6 +80,14 @@ internal sealed class SqlWhere
         Parameters.AddRange(Pairs(parameters));
     }
 
+    public SqlWhere Copy()
+    {
+        var copy = new SqlWhere();
+        copy._parts.AddRange(_parts);
+        copy.Parameters.AddRange(Parameters);
+        return copy;
+    }
+
     /// <summary>参数：SugarParameter 序列、字典或匿名对象（属性名即参数名）</summary>
     public static IEnumerable<KeyValuePair<string, object>> Pairs(object parameters) => parameters switch
     {
@@ -88,6 +96,91 @@ internal sealed class SqlWhere
         IEnumerable<KeyValuePair<string, object>> d => d,
         _ => parameters.GetType().GetProperties().Select(p => KeyValuePair.Create(p.Name, p.GetValue(parameters)))
     };
+}
+
+/// <summary>
+/// Lambda 条件：在内存中对读出的实体判定。其中形如 it.列 == 值 的 && 分支另译为 SQL 预筛选
+/// （列 = 值 OR 列 IS NULL），只为少读行；结果仍以内存判定为准。
+/// </summary>
+internal sealed class LambdaWhere<T>
+{
+    private readonly List<(Expression<Func<T, bool>> Expression, Func<T, bool> Test)> _items = new();
+
+    public int Count => _items.Count;
+
+    public LambdaWhere<T> Add(Expression<Func<T, bool>> expression)
+    {
+        _items.Add((expression, Lambda.Predicate(expression)));
+        return this;
+    }
+
+    /// <summary>副本，另加一个条件（First/Any/Count 的参数）</summary>
+    public LambdaWhere<T> With(Expression<Func<T, bool>> expression)
+    {
+        var copy = new LambdaWhere<T>();
+        copy._items.AddRange(_items);
+        return expression == null ? copy : copy.Add(expression);
+    }
+
+    public bool Test(T entity) => _items.All(i => i.Test(entity));
+
+    public void Prefilter(SqlWhere sql, EntityInfo info)
+    {
+        foreach (var (e, _) in _items)
+            foreach (var part in Split(e.Body))
+                if (Equality(part, e.Parameters[0], info) is var (column, value))
+                {
+                    var name = "@__w" + sql.Parameters.Count;
+                    sql.Add($"\"{column}\" = {name} OR \"{column}\" IS NULL", new[] { new SugarParameter(name, value) });
+                }
+
+        static IEnumerable<Expression> Split(Expression e) =>
+            e is BinaryExpression { NodeType: ExpressionType.AndAlso } b ? Split(b.Left).Concat(Split(b.Right)) : [e];
+    }
+
+    /// <summary>it.列 == 值 / 值 == it.列 / it.列.Equals(值)，值不含 it，列为字符串、整数、枚举或 bool</summary>
+    private static (string Column, object DbValue)? Equality(Expression part, ParameterExpression p, EntityInfo info)
+    {
+        var (left, right) = part switch
+        {
+            BinaryExpression { NodeType: ExpressionType.Equal } b => (b.Left, b.Right),
+            MethodCallExpression { Method.Name: "Equals", Object: not null, Arguments.Count: 1 } c => (c.Object, c.Arguments[0]),
+            _ => (null, null)
+        };
+        if (left == null) return null;
+        if (Lambda.StripConvert(right) is MemberExpression { Expression: var re } && re == p) (left, right) = (right, left);
+        if (Lambda.StripConvert(left) is not MemberExpression { Member: PropertyInfo prop, Expression: var le } || le != p) return null;
+        var column = info.Columns.FirstOrDefault(c => c.Property == prop || c.Property.Name == prop.Name);
+        var t = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
+        if (column == null || column.IsJson || !(t == typeof(string) || t == typeof(bool) || t.IsEnum
+            || t == typeof(int) || t == typeof(long) || t == typeof(short) || t == typeof(byte)))
+            return null;
+        if (new Uses(p).Check(right)) return null;
+        try
+        {
+            var value = Expression.Lambda(right).Compile(preferInterpretation: true).DynamicInvoke();
+            return value == null ? null : (column.Name, column.ToDb(value));
+        }
+        catch
+        {
+            return null; // 取值出错（如捕获的对象为空）：不预筛选，由内存判定
+        }
+    }
+
+    private sealed class Uses(ParameterExpression p) : ExpressionVisitor
+    {
+        private bool _found;
+        public bool Check(Expression e)
+        {
+            Visit(e);
+            return _found;
+        }
+        protected override Expression VisitParameter(ParameterExpression node)
+        {
+            _found |= node == p;
+            return node;
+        }
+    }
 }
 
 /// <summary>Lambda 的内存求值与解析</summary>
@@ -156,6 +249,8 @@ internal static class Lambda
             if (node.Object is MemberExpression { Member: PropertyInfo p } m && node.Method.Name == nameof(ToString)
                 && node.Arguments.Count == 0 && p.GetCustomAttribute<SugarColumnAttribute>()?.IsJson == true)
                 return Expression.Call(JsonText, Expression.Convert(Visit(m), typeof(object)));
+            if (node.Object?.Type == typeof(string) && node.Method.Name == nameof(ToString) && node.Arguments.Count == 0)
+                return Visit(node.Object);
             if (node.Object != null && node.Method.DeclaringType == typeof(string)
                 && node.Arguments.All(a => a.Type == typeof(string))
                 && typeof(Text).GetMethod(node.Method.Name, Enumerable.Repeat(typeof(string), node.Arguments.Count + 1).ToArray()) is { } safe)

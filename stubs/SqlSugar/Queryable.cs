@@ -37,7 +37,7 @@ internal sealed class SugarQueryable<T> : ISugarQueryable<T>
     private readonly SqlSugarClient _client;
     private readonly Func<IEnumerable<T>> _source; // Select 之后：上一级的结果
     private readonly SqlWhere _sql = new();
-    private readonly List<Func<T, bool>> _filters = new();
+    private readonly LambdaWhere<T> _lambdas = new();
     private readonly List<(Func<T, object> Key, bool Desc, bool NoCase)> _orders = new();
     private bool _distinct;
     private int? _take;
@@ -52,7 +52,7 @@ internal sealed class SugarQueryable<T> : ISugarQueryable<T>
 
     public ISugarQueryable<T> Where(Expression<Func<T, bool>> expression)
     {
-        _filters.Add(Lambda.Predicate(expression));
+        _lambdas.Add(expression);
         return this;
     }
 
@@ -110,11 +110,11 @@ internal sealed class SugarQueryable<T> : ISugarQueryable<T>
     }
 
     public T First() => Run(null).FirstOrDefault();
-    public T First(Expression<Func<T, bool>> expression) => Run(Lambda.Predicate(expression)).FirstOrDefault();
+    public T First(Expression<Func<T, bool>> expression) => Run(expression).FirstOrDefault();
     public bool Any() => Run(null).Any();
-    public bool Any(Expression<Func<T, bool>> expression) => Run(Lambda.Predicate(expression)).Any();
+    public bool Any(Expression<Func<T, bool>> expression) => Run(expression).Any();
     public int Count() => Run(null).Count();
-    public int Count(Expression<Func<T, bool>> expression) => Run(Lambda.Predicate(expression)).Count();
+    public int Count(Expression<Func<T, bool>> expression) => Run(expression).Count();
     public List<T> ToList() => Run(null).ToList();
 
     public List<T> ToPageList(int pageIndex, int pageSize)
@@ -141,12 +141,12 @@ internal sealed class SugarQueryable<T> : ISugarQueryable<T>
     }
 
     /// <summary>取行 → 条件 → 排序 → 去重 → Take</summary>
-    private IEnumerable<T> Run(Func<T, bool> extra, bool distinct = true)
+    private IEnumerable<T> Run(Expression<Func<T, bool>> extra, bool distinct = true)
     {
+        var lambdas = _lambdas.With(extra);
         IEnumerable<T> rows = _source != null
-            ? _source().Where(x => _filters.All(f => f(x)))
-            : _client.Load(EntityInfo.Of(typeof(T)), _sql, _filters).Select(r => r.Entity);
-        if (extra != null) rows = rows.Where(extra);
+            ? _source().Where(lambdas.Test)
+            : _client.Load(EntityInfo.Of(typeof(T)), _sql, lambdas).Select(r => r.Entity);
         IOrderedEnumerable<T> ordered = null;
         foreach (var (key, desc, noCase) in _orders)
         {

@@ -42,15 +42,17 @@ public class SqlSugarClient : IDisposable
     public void Close() => Database.Close();
     public void Dispose() => Database.Close();
 
-    /// <summary>读表：按 SQL 条件取行（带 rowid），再按内存条件过滤</summary>
-    internal List<(long RowId, T Entity)> Load<T>(EntityInfo info, SqlWhere sql, IEnumerable<Func<T, bool>> filters)
+    /// <summary>读表：按 SQL 条件（及 lambda 条件的预筛选）取行（带 rowid），再按 lambda 条件在内存中过滤</summary>
+    internal List<(long RowId, T Entity)> Load<T>(EntityInfo info, SqlWhere sql, LambdaWhere<T> lambdas)
     {
-        var rows = Database.Query($"SELECT rowid AS \"__rowid\", * FROM \"{info.DbTableName}\"{sql.Clause}", sql.Parameters);
+        var where = sql.Copy();
+        lambdas.Prefilter(where, info);
+        var rows = Database.Query($"SELECT rowid AS \"__rowid\", * FROM \"{info.DbTableName}\"{where.Clause}", where.Parameters);
         var list = new List<(long, T)>(rows.Count);
         foreach (var row in rows)
         {
             var entity = (T)info.Create(row);
-            if (filters.All(f => f(entity))) list.Add((Convert.ToInt64(row["__rowid"]), entity));
+            if (lambdas.Test(entity)) list.Add((Convert.ToInt64(row["__rowid"]), entity));
         }
         return list;
     }
