@@ -14,7 +14,7 @@ namespace HandyControl.Controls
     {
         private const int WM_APP_NOTIFY = 0x8000 + 1;
         private const int WM_LBUTTONUP = 0x0202;
-        private const int NIM_ADD = 0, NIM_DELETE = 2;
+        private const int NIM_ADD = 0, NIM_MODIFY = 1, NIM_DELETE = 2;
         private const int NIF_MESSAGE = 1, NIF_ICON = 2, NIF_TIP = 4;
 
         private HwndSource _messageWindow;
@@ -32,6 +32,18 @@ namespace HandyControl.Controls
         public NotifyIcon()
         {
             Loaded += (s, e) => UpdateIcon();
+        }
+
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register(
+            nameof(Text), typeof(string), typeof(NotifyIcon), new PropertyMetadata(null, (d, e) => ((NotifyIcon)d).UpdateTip()));
+
+        /// <summary>
+        /// 鼠标停在托盘图标上时的提示文字（未设置时用所在窗口的标题）
+        /// </summary>
+        public string Text
+        {
+            get => (string)GetValue(TextProperty);
+            set => SetValue(TextProperty, value);
         }
 
         public static readonly RoutedEvent ClickEvent = EventManager.RegisterRoutedEvent(
@@ -67,11 +79,23 @@ namespace HandyControl.Controls
                 _extractedIcon = icon.ToInt64() > 1;
                 _iconHandle = _extractedIcon ? icon : LoadIcon(IntPtr.Zero, new IntPtr(32512));
             }
-            string tip = System.Windows.Window.GetWindow(this)?.Title;
-            if (string.IsNullOrEmpty(tip)) tip = AppDomain.CurrentDomain.FriendlyName;
             var data = CreateData(NIF_MESSAGE | NIF_ICON | NIF_TIP);
-            data.szTip = tip.Length > 127 ? tip.Substring(0, 127) : tip;
             _added = Shell_NotifyIcon(NIM_ADD, ref data);
+        }
+
+        private void UpdateTip()
+        {
+            if (!_added) return;
+            var data = CreateData(NIF_TIP);
+            Shell_NotifyIcon(NIM_MODIFY, ref data);
+        }
+
+        private string GetTip()
+        {
+            string tip = Text;
+            if (string.IsNullOrEmpty(tip)) tip = System.Windows.Window.GetWindow(this)?.Title;
+            if (string.IsNullOrEmpty(tip)) tip = AppDomain.CurrentDomain.FriendlyName;
+            return tip.Length > 127 ? tip.Substring(0, 127) : tip;
         }
 
         private void RemoveIcon()
@@ -90,7 +114,7 @@ namespace HandyControl.Controls
             uFlags = flags,
             uCallbackMessage = WM_APP_NOTIFY,
             hIcon = _iconHandle,
-            szTip = string.Empty,
+            szTip = GetTip(),
             szInfo = string.Empty,
             szInfoTitle = string.Empty
         };
