@@ -26,6 +26,11 @@ public class AppConfig : ObservableRecipient, ICloneable
 
     public static readonly string SavePath = AppPathInfo.AppConfigFolder + "AppConfig.json";
 
+    /// <summary>
+    /// 界面文字
+    /// </summary>
+    public static readonly Tools.Language.AppLanguage Language = new();
+
     public PageCode StartupPage { set; get; } = PageCode.VideoLib;
 
     public eSkinType Skin { set; get; } = eSkinType.Dark;
