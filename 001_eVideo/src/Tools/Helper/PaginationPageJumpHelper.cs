@@ -1,3 +1,5 @@
+// 调用方把 PaginationPageJumpHelper 当作类型来限定（PaginationPageJumpHelper.SqlSugarJumpHelper<T>），它是命名空间，用别名接上
+global using PaginationPageJumpHelper = eVideo.Tools.Helper.PaginationPageJumpHelper;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using EControl.Controls;
@@ -5,6 +7,7 @@ using HandyControl.Data;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -272,6 +275,27 @@ namespace eVideo.Tools.Helper.PaginationPageJumpHelper
         public override IEnumerable<T> GetPage(int index)
         {
             return GetQueryableBaseSourceFunc.Invoke().ToPageList(index, PageInfo.PageSize, ref PageInfo._ItemCount, ref PageInfo._PageCount);
+        }
+    }
+
+    /// <summary>
+    /// 内存集合的分页跳转：每次跳转时取数据源，按页大小取出该页
+    /// </summary>
+    public class CollectionSourceJumpHelper<T> : PaginationPageJumpBase<T>
+    {
+        private Func<IEnumerable<T>> GetSourceFunc;
+        public CollectionSourceJumpHelper(Func<IEnumerable<T>> getSourceFunc, Func<int> getPageSizeFunc, FrameworkElement view) : base(getPageSizeFunc, view)
+        {
+            GetSourceFunc = getSourceFunc;
+        }
+
+        public override IEnumerable<T> GetPage(int index)
+        {
+            List<T> source = GetSourceFunc.Invoke()?.ToList() ?? new List<T>();
+            int pageSize = Math.Max(1, PageInfo.PageSize);
+            PageInfo._ItemCount = source.Count;
+            PageInfo._PageCount = (source.Count + pageSize - 1) / pageSize;
+            return source.Skip((Math.Max(1, index) - 1) * pageSize).Take(pageSize).ToList();
         }
     }
 }

@@ -1,8 +1,8 @@
-using GalaSoft.MvvmLight;
+using CommunityToolkit.Mvvm.ComponentModel;
 using System;
-namespace eVideo.Tools.eVideoHelper.PaginationPageJumpHelper.Model
+namespace eVideo.Tools.Helper.PaginationPageJumpHelper
 {
-    public class PageInfo : ViewModelBase
+    public class PageInfo : ObservableObject
     {
 
         public int _ItemCount;
@@ -94,9 +94,9 @@ namespace eVideo.Tools.eVideoHelper.PaginationPageJumpHelper.Model
             this.PageCount = this._PageCount;
             this.ItemCount = this._ItemCount;
             this.PageIndex = this.PageIndexBeFore;
-            RaisePropertyChanged("PageCount");
-            RaisePropertyChanged("ItemCount");
-            RaisePropertyChanged("PageIndex");
+            OnPropertyChanged("PageCount");
+            OnPropertyChanged("ItemCount");
+            OnPropertyChanged("PageIndex");
         }
     }
 }

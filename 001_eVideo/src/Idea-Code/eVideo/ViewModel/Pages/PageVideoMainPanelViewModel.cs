@@ -17,7 +17,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using static eVideo.Tools.Helper.PaginationPageJumpHelper;
+using eVideo.Tools.Helper.PaginationPageJumpHelper;
 
 namespace eVideo.Pages.ViewModel
 {
@@ -1058,6 +1058,111 @@ namespace eVideo.Pages.ViewModel
         public bool IsLazyMode => GlobalData.Config.VideoMainPageLoadMode == VideoMainPageLoadMode.LazyLoad;
 
         #region SQLSAgar
+
+        /// <summary>
+        /// 按当前频道、文件频道、筛选项及搜索关键词构建影片查询（新添加的在前）
+        /// </summary>
+        private ISugarQueryable<Video> BuilderQuerySQL()
+        {
+            IsVieoViewItemUnionSeries = CurrentVideoIsUnionSeries;
+            var channel = CurrentChannel;
+            var where = new Expressionable<Video>();
+            where.And(i => i.ID > 0);
+
+            //私密
+            if (GlobalData.IsPrivateLock)
+                where.And(i => i.IsPrivate != true);
+            else if (CurrentVideoIsOnlyPrivate || channel?.IsOnlyPrivate == true)
+                where.And(i => i.IsPrivate == true);
+
+            //频道
+            if (channel != null)
+            {
+                where.AndIF(channel.ChannelLoadType == VideoChannelLoadType.OnlyMovie, i => i.VideoType != VideoDBType.TVShow);
+                where.AndIF(channel.ChannelLoadType == VideoChannelLoadType.OnlyTV, i => i.VideoType == VideoDBType.TVShow);
+                where.AndIF(channel.IsOnlyLove, i => i.IsLove == true);
+                if (channel.Name == "4K专区")
+                    where.And(i => i.Pixel > 1980);
+                else if (!channel.IsOnlyPrivate && !channel.ChannelMainKeyt.IsNothing())
+                    where.And(BuilderSQLByChannelMainTypeKety(channel.ChannelMainKeyt).ToExpression());
+                if (!channel.ChannelIgnoreKeyt.IsNothing())
+                    where.And(BuilderSQLByChannelIgonreTypeKety(channel.ChannelIgnoreKeyt).ToExpression());
+            }
+
+            //文件频道：影片路径在该目录下
+            if (CurrentFolderChannel != null)
+            {
+                var folders = (FolderChannelOriginalList ?? new List<FolderChannel>())
+                    .Where(f => f.Title == CurrentFolderChannel.Title && !f.FolderPath.IsNothing())
+                    .Select(f => f.FolderPath).Append(CurrentFolderChannel.FolderPath).Where(f => !f.IsNothing()).Distinct();
+                var folderWhere = new Expressionable<Video>();
+                foreach (var folder in folders)
+                {
+                    folderWhere.Or(i => i.Path.StartsWith(folder));
+                }
+                where.And(folderWhere.ToExpression());
+            }
+
+            //筛选项
+            AndScreenKeyts(where, ScreenVideoType, v => i => i.Genres.ToString().Contains(v));
+            AndScreenKeyts(where, ScreenVideoRegion, v => i => i.Regions.ToString().Contains(v));
+            AndScreenKeyts(where, ScreenVideoWriter, v => i => i.Writers.ToString().Contains(v));
+            AndScreenKeyts(where, ScreenVideoLanguage, v => i => i.Languages.ToString().Contains(v));
+            AndScreenKeyts(where, ScreenVideoAge, v => i => i.Age == v);
+            AndScreenKeyts(where, ScreenVideoABCDE, v => v == "未分级"
+                ? i => SqlFunc.IsNullOrEmpty(i.ABCDE) || i.ABCDE == "N" || i.ABCDE == "N/A"
+                : i => i.ABCDE == v);
+            AndScreenKeyts(where, ScreenVideoRating, v => i => i.Rating == null || i.Rating == 0);
+            AndScreenKeyts(where, ScreenVideoYear, v =>
+            {
+                var match = System.Text.RegularExpressions.Regex.Match(v, @"^(\d{4})-(\d{4})$");
+                if (!match.Success)
+                    return i => i.Year.Contains(v);
+                int from = Math.Min(int.Parse(match.Groups[1].Value), int.Parse(match.Groups[2].Value));
+                int to = Math.Max(int.Parse(match.Groups[1].Value), int.Parse(match.Groups[2].Value));
+                return i => SqlFunc.ToInt32(i.Year) >= from && SqlFunc.ToInt32(i.Year) <= to;
+            });
+            var rating = CurrentSelectRating;
+            where.AndIF(rating > 0, i => i.Rating >= rating);
+            where.AndIF(CurrentVideoIsOnlyLove, i => i.IsLove == true);
+            where.AndIF(CurrentVideoIsOnlyNoSeen, i => i.IsSeen != true);
+
+            //搜索关键词
+            if (!CurrentSearchKeyt.IsNothing())
+            {
+                var key = CurrentSearchKeyt.Trim();
+                where.And(i => i.Name.Contains(key) || i.Path.Contains(key) || i.SubNames.ToString().Contains(key));
+            }
+
+            var queryable = MainDb.ORM.Queryable<Video>().Where(where.ToExpression());
+            if (IsVieoViewItemUnionSeries)
+            {
+                //按系列联合：同一系列只显示其中最早添加的一部
+                var firstIds = MainDb.ORM.Queryable<Video>().Where(where.ToExpression())
+                    .Select(i => new { i.ID, i.GroupName }).ToList()
+                    .Where(i => !string.IsNullOrEmpty(i.GroupName))
+                    .GroupBy(i => i.GroupName)
+                    .Select(g => g.Min(i => i.ID)).ToList();
+                queryable = queryable.Where(i => SqlFunc.IsNullOrEmpty(i.GroupName) || firstIds.Contains(i.ID));
+            }
+            return queryable.OrderBy(i => i.ID, OrderByType.Desc);
+        }
+
+        /// <summary>
+        /// 加上一组筛选项的条件：选中的任一项符合即可，选“全部”时不筛选
+        /// </summary>
+        private void AndScreenKeyts(Expressionable<Video> where, ObservableCollection<General> items, Func<string, System.Linq.Expressions.Expression<Func<Video, bool>>> condition)
+        {
+            if (items == null) return;
+            var keyts = BuilderKeytByGenral(items);
+            if (keyts.Count == 0) return;
+            var or = new Expressionable<Video>();
+            foreach (var keyt in keyts)
+            {
+                or.Or(condition(keyt));
+            }
+            where.And(or.ToExpression());
+        }
 
         /// <summary>
         /// 通过频道过滤关键词构建Lamdba
