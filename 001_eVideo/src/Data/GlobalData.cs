@@ -100,7 +100,7 @@ namespace eVideo.Data
         /// 应用配置
         /// </summary>
         /// <param name="oldConfig">旧配置</param>
-        public static void ApplyConfigAsync(Model.AppConfig oldConfig)
+        public static void ApplyConfigAsync(Model.AppConfig oldConfig = null)
         {
 
             ViewModelLocator.Instance.Main.OnPropertyChangedUI();
@@ -349,7 +349,7 @@ namespace eVideo.Data
         /// <param name="imgPath">图片路径</param>
         /// <param name="isMainPage">主页显示图</param>
         /// <param name="isBlur">模糊</param>
-        public static void SetMainWindowBackgroud(string imgPath, bool isMainPage, bool isBlur)
+        public static void SetMainWindowBackgroud(string imgPath, bool isMainPage = false, bool isBlur = false)
         {
             Application.Current.Dispatcher.Invoke(delegate ()
             {

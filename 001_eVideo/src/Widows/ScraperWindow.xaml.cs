@@ -611,7 +611,7 @@ public partial class ScraperWindow : HandyControl.Controls.Window
     }
 
     internal static void MatchPersonNameInPersonLib(System.Collections.ObjectModel.ObservableCollection<string> value,
-        System.Threading.CancellationTokenSource cancellationToken)
+        System.Threading.CancellationTokenSource cancellationToken = null)
     {
         if (value == null || value.Count == 0)
         {

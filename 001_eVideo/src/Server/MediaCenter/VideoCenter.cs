@@ -78,13 +78,13 @@ namespace eVideo.MediaCenter
         /// 获取影视文件信息 （局部本地目录）
         /// </summary>
         /// <param name="filePath">默认影视文件夹</param>
-        /// <param name="isTherow">是否抛出异常</param>
+        /// <param name="isForce">是否抛出异常</param>
         /// <returns>影视信息</returns>
-        internal static MovieInfo GetMovieInfo(string filePath, bool isTherow)
+        internal static MovieInfo GetMovieInfo(string filePath, bool isForce = false)
         {
             if (!File.Exists(filePath))
             {
-                if (isTherow)
+                if (isForce)
                     throw new ArgumentException($"{filePath}文件不存在");
                 return null;
             }
@@ -108,7 +108,7 @@ namespace eVideo.MediaCenter
             catch
             {
                 movieInfo = null;
-                if (isTherow) throw;
+                if (isForce) throw;
             }
             return movieInfo;
         }
@@ -121,7 +121,7 @@ namespace eVideo.MediaCenter
         /// <param name="isTherow">是否抛出异常</param>
         /// <returns>TV剧集信息</returns>
         /// <exception cref="Exception"></exception>
-        internal static TvShowInfo GetTvShowInfo(string fonderPath, bool getEpsodeFormart, bool isTherow)
+        internal static TvShowInfo GetTvShowInfo(string fonderPath, bool getEpsodeFormart = true, bool isTherow = false)
         {
             if (!Directory.Exists(fonderPath))
             {
@@ -674,7 +674,7 @@ namespace eVideo.MediaCenter
         /// <returns></returns>
         internal static async Task<string> TryGetVideoThumbnailByFFMpeg(Video CurrentVideo, TimeSpan? captureTime = null)
         {
-            if (!File.Exists(CurrentVideo.Path) || CurrentVideo.VideoType != VideoType.FileInfo)
+            if (!File.Exists(CurrentVideo.Path) || CurrentVideo.VideoType is not (VideoDBType.Movie or VideoDBType.SingleVideo))
                 return "";
             return await TryGetVideoThumbnailByFFMpeg(CurrentVideo.Path, captureTime);
         }

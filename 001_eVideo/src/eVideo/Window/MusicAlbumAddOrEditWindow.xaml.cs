@@ -12,7 +12,7 @@ namespace eVideo.Window
     {
         public EditMode EditMode { get; set; }
         public MusicAlbumAddOrEditWindowViewModel VM { get; set; }
-        public MusicAlbumAddOrEditWindow(EditMode editMode, Album? album)
+        public MusicAlbumAddOrEditWindow(EditMode editMode, Album? album = null)
         {
             InitializeComponent();
             GlobalData.RegisterWindowSizeConfig(this);

@@ -260,7 +260,7 @@ namespace eVideo.MediaCenter
 				!NfoWithPosterFilesRepeatList.Contains(filePath))//同時實現檢查重複文件
 			{
 				NfoWithPosterFilesRepeatList.Add(filePath);
-				VideoNfoCenter.TryConvertNFOToSetVideo(video, filePath, false, isWriteSeries: true, out info);
+				VideoNfoCenter.TryConvertNFOToSetVideo(video, filePath, false, isGetMovieInfo: true, out info);
 			}
 
 

@@ -417,7 +417,7 @@ namespace eVideo.Window.ViewModel
 					}
 					if (flag)
 					{
-						VideoNfoCenter.GetNFOInfoWithSetVideo(CurrentVideo, isSave: true);
+						VideoNfoCenter.GetNFOInfoWithSetVideo(CurrentVideo, isAsk: true);
 					}
 				}));
 				return lazy.Value;
@@ -699,7 +699,7 @@ namespace eVideo.Window.ViewModel
 					if (DialogHelper.ShowOpenFileDialog(out path, new string[1] { "nfo" }))
 					{
 						MovieInfo info;
-						if (VideoNfoCenter.TryConvertNFOToSetVideo(CurrentVideo, path, downLoadImage: false, forceUpdate: false, out info))
+						if (VideoNfoCenter.TryConvertNFOToSetVideo(CurrentVideo, path, isAsk: false, isGetMovieInfo: false, out info))
 						{
 							MessageBox.Success("导入成功！");
 						}

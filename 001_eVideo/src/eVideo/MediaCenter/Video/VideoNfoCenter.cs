@@ -25,7 +25,7 @@ namespace eVideo.MediaCenter {
         /// </para>
         /// </summary>
         /// <param name="video"></param>
-        public static bool GetNFOInfoWithSetVideo(Video video, bool isAsk) {
+        public static bool GetNFOInfoWithSetVideo(Video video, bool isAsk = false) {
             string nfoPath = GetNFOFilePath(video);
             return TryConvertNFOToSetVideo(video, nfoPath, isAsk, false, out MovieInfo? _);
         }

@@ -1,6 +1,4 @@
 using eVideo.Data;
-using eVideo.Data.Config;
-using eVideo.NetWebHelper;
 using eVideo.Tools.Extension;
 using SkiaSharp;
 using System.Drawing;
@@ -28,7 +26,7 @@ namespace eVideo.Tools.Helper
 
                     //默认是WEBP
                     SKEncodedImageFormat imageFormat = SKEncodedImageFormat.Webp;
-                    if (GlobalData.Config.CompressPosterFormat != ImageFormatEnum.WEBP)
+                    if (GlobalData.Config.CompressPosterFormat != Data.Enum.Base.CompressPosterFormat.Webp)
                     {
                         imageFormat = SKEncodedImageFormat.Jpeg;
                     }

@@ -15,7 +15,7 @@ namespace eVideo.Window
 
         public PhotoAlbumAddOrEditWindowViewModel VM { get; set; }
 
-        public PhotoAlbumAddOrEditWindow(EditMode editMode, PhotoAlbum album)
+        public PhotoAlbumAddOrEditWindow(EditMode editMode, PhotoAlbum album = null)
         {
             InitializeComponent();
             EditMode = editMode;
