@@ -45,7 +45,7 @@ public class WhereSetVideoViewModel : ObservableObject, IDialogGetResultViewMode
 
     public DialogResult<WhereSetVideoViewModel> Result { get; set; } = new() { IsSave = false };
 
-    public Dialog Dialog { get; set; }
+    public EControl.Controls.Dialog Dialog { get; set; }
 
     public IUpdateable<Video> GetUpdateable()
     {

@@ -1,6 +1,7 @@
 using eVideo.Tools.Helper;
 using eVideo.Data;
 using eVideo.Data.Enum.Base;
+using eVideo.Data.Model;
 using eVideo.Server.LiteDb;
 using LiteDB;
 using System;

@@ -1,3 +1,18 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using EControl.Controls.TabFrame.Interface;
+using eVideo.Data;
+using eVideo.Data.Enum.Base;
+using eVideo.MediaCenter;
+using eVideo.Tools.Extension;
+using eVideo.Tools.Helper;
+using eVideo.UserControl;
+using HandyControl.Controls;
+using static eVideo.Server.Db;
+
 namespace eVideo.Pages;
 
 /// <summary>

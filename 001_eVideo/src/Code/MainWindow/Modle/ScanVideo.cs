@@ -15,6 +15,7 @@ using eVideo.Data.Model;
 using eVideo.Data.ViewModel;
 using eVideo.UserControl;
 using eVideo.UserControl.Dialogs.Controls;
+using eVideo.Window;
 
 namespace eVideo.MediaCenter
 {

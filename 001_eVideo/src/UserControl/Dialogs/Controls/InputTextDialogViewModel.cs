@@ -3,10 +3,10 @@ using CommunityToolkit.Mvvm.Input;
 using EControl.Controls;
 using HandyControl.Controls;
 using System.Windows.Input;
-using Dialog = EControl.Controls.Dialog;
 
 namespace eVideo.UserControl.Dialogs.Controls
 {
+    using Dialog = EControl.Controls.Dialog;
     public class InputTextDialogViewModel : IDialogGetResultViewModel<string>
     {
         public InputTextDialogViewModel(bool isMulit, string titleName = "标题", string defaultText = "")

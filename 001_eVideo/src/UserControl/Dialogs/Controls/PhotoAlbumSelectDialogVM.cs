@@ -9,10 +9,10 @@ using HandyControl.Controls;
 using SqlSugar;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using Dialog = EControl.Controls.Dialog;
 
 namespace eVideo.UserControl.Dialogs.Controls
 {
+    using Dialog = EControl.Controls.Dialog;
     public class PhotoAlbumSelectDialogVM : ObservableObject, IDialogGetResultViewModel<string>
     {
         public PhotoAlbumSelectDialogVM()

@@ -4,10 +4,10 @@ using EControl.Controls;
 using eVideo.Tools.Extension;
 using HandyControl.Controls;
 using System.Windows.Input;
-using Dialog = EControl.Controls.Dialog;
 
 namespace eVideo.UserControl.Dialogs.Controls
 {
+    using Dialog = EControl.Controls.Dialog;
     public class TranslateDialogViewModel : ObservableRecipient, IDialogGetResultViewModel<string>
     {
         public TranslateDialogViewModel(string originalStrValue)

@@ -6,6 +6,7 @@ using System.Windows.Input;
 
 namespace eVideo.UserControl.Dialogs.Controls
 {
+    using Dialog = EControl.Controls.Dialog;
     public class VM : ObservableRecipient, IDialogGetResultViewModel<string>
     {
         public VM()

@@ -10,6 +10,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using eVideo.Server.Core.Db;
 using eVideo.Server.Models;
+using eVideo.Data.Model;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper;
 using eVideo.UserControl;
