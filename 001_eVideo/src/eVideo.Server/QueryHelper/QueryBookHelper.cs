@@ -1,6 +1,7 @@
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper;
 using SqlSugar;
+using System.Linq;
 
 namespace eVideo.Server.QueryHelper
 {

@@ -1,6 +1,7 @@
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper;
 using SqlSugar;
+using System;
 
 namespace eVideo.Server.QueryHelper
 {

@@ -1,11 +1,18 @@
 using eVideo.Server.Models.BaseInfo;
 using SqlSugar;
+using System;
 using System.Linq.Expressions;
 
 namespace eVideo.Server.Dbs
 {
     public class BaseInfoDb
     {
+        public BaseInfoDb()
+        {
+            // 程序不附带 BaseInfo.db：没有数据时建表并写入常用对照数据
+            BaseInfoSeed.EnsureCreated(ORM);
+        }
+
         private SqlSugarScope _ORM = new SqlSugarScope(new ConnectionConfig()
         {
             ConnectionString = $"DataSource={Data.AppPathInfo.GetLocalBaseInfoDB()}",

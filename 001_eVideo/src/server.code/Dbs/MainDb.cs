@@ -310,7 +310,7 @@ namespace eVideo.Server.Dbs
                             Include = seriesName,
                         }).ExecuteReturnIdentity();
 
-                        _ = eVideo.MediaCenter.VideoSeriesCenter.SaveSeriesPosterByImagePath(sid, video.Image);
+                        eVideo.MediaCenter.VideoSeriesCenter.SaveSeriesPosterByImagePath(sid, video.Image);
                     }
                 }
             }
@@ -389,7 +389,7 @@ namespace eVideo.Server.Dbs
                             Include = seriesName
                         }).ExecuteReturnIdentity();
 
-                        _ = eVideo.MediaCenter.VideoSeriesCenter.SaveSeriesPosterByImagePath(sid, video.Image);
+                        eVideo.MediaCenter.VideoSeriesCenter.SaveSeriesPosterByImagePath(sid, video.Image);
                     }
                 }
             }
