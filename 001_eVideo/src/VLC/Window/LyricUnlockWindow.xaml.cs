@@ -1,5 +1,4 @@
 using eVideo.Data;
-using eVideo.Data.Global;
 using System;
 using System.ComponentModel;
 using System.Windows;

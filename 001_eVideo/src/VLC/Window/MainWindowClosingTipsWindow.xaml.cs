@@ -1,6 +1,5 @@
 using eVideo.Data;
 using eVideo.Data.Enum.Base;
-using eVideo.Data.Global;
 using System.Windows;
 using System.Windows.Controls;
 

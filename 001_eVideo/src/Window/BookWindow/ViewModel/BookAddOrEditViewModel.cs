@@ -8,7 +8,6 @@ using eVideo.Data.Enum.Base;
 using System.Windows;
 using System.Windows.Input;
 using eVideo.Data;
-using eVideo.Db;
 using static eVideo.Server.Db;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper;
