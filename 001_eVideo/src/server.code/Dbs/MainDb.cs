@@ -434,7 +434,7 @@ namespace eVideo.Server.Dbs
                 {
 
                 }
-                return "";
+                return System.IO.File.Exists(imagePath) ? imagePath : "";
             }
 
 
