@@ -10,15 +10,11 @@ namespace eVideo.Server.Models
     internal static class ModelUIUpdater
     {
         /// <summary>
-        /// 在界面线程上执行（没有界面时直接执行）
+        /// 在界面线程上执行（程序没有界面时无需同步，不执行）
         /// </summary>
         internal static void Invoke(Action action)
         {
-            var dispatcher = Application.Current?.Dispatcher;
-            if (dispatcher == null)
-                action();
-            else
-                dispatcher.Invoke(action);
+            Application.Current?.Dispatcher.Invoke(action);
         }
 
         /// <summary>

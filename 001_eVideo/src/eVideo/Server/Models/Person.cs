@@ -107,7 +107,7 @@ namespace eVideo.Server.Models
         }
 
         /// <summary>
-        /// 刮削到人物后，同步影片详情页上名字相同的导演与演员
+        /// 刮削到人物后，同步正在显示的影片详情页上名字相同的导演与演员
         /// </summary>
         public static void UpdateUIMovieDetailsPage(Person person)
         {
@@ -117,7 +117,9 @@ namespace eVideo.Server.Models
                 && (p.Name == person.Name || person.SubNames?.Contains(p.Name) == true);
             ModelUIUpdater.Invoke(() =>
             {
-                var vm = GlobalTabPage.Instance?.MovieDetailsInfoPage?.ViewModel;
+                if (!GlobalTabPage.Instance.IsCurrentPage<Pages.PageMovieDetailsInfo>())
+                    return;
+                var vm = GlobalTabPage.Instance.MovieDetailsInfoPage.ViewModel;
                 if (vm == null)
                     return;
                 if (IsSame(vm.PrimaryDirector))

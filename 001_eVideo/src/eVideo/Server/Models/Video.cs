@@ -221,19 +221,26 @@ namespace eVideo.Server.Models
                     return;
                 }
                 file = episode.FilePath;
-                LastPlayEpisode = System.IO.Path.GetFileNameWithoutExtension(file);
             }
 
-            IsSeen = true;
-            LastPlayDate = $"{DateTime.Now:yyMMddHH}";
-            if (ID > 0)
+            //记录为看过（文件不存在时由播放方法提示）
+            if (File.Exists(file))
             {
-                Db.MainDb.ORM.Updateable(this).UpdateColumns(it => new
+                IsSeen = true;
+                LastPlayDate = $"{DateTime.Now:yyMMddHH}";
+                if (VideoType == VideoDBType.TVShow)
                 {
-                    it.IsSeen,
-                    it.LastPlayDate,
-                    it.LastPlayEpisode
-                }).ExecuteCommand();
+                    LastPlayEpisode = System.IO.Path.GetFileNameWithoutExtension(file);
+                }
+                if (ID > 0)
+                {
+                    Db.MainDb.ORM.Updateable(this).UpdateColumns(it => new
+                    {
+                        it.IsSeen,
+                        it.LastPlayDate,
+                        it.LastPlayEpisode
+                    }).ExecuteCommand();
+                }
             }
 
             VideoCenter.PlayerUseDefaultApp(file);
