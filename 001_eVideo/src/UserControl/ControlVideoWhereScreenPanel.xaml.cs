@@ -1,4 +1,3 @@
-using eVideo.Server.Services;
 using System.Windows;
 using System.Windows.Controls;
 using eVideo.Data;

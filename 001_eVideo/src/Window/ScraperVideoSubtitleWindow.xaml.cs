@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Windows;
-using eVideo.Modules.MVVM.ViewModel;
 using eVideo.Server.Models;
 
 namespace eVideo.Window;

@@ -12,7 +12,6 @@ using eVideo.UserControl;
 using eVideo.Window;
 using System.Collections.ObjectModel;
 using eVideo.Data.Enum.Base;
-using Extensions = eVideo.Tools.Helper.Extensions;
 using eVideo.Server;
 using eVideo.Server.QueryHelper;
 

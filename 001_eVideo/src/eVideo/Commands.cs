@@ -8,7 +8,6 @@ using eVideo.MediaCenter;
 using eVideo.Pages;
 using static eVideo.Server.Db;
 using eVideo.Server.Models;
-using eVideo.Tools.Base;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper;
 using eVideo.UserControl;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using eVideo.Data;
-using eVideo.Data.Dto;
 using eVideo.Data.Enum.Base;
 using eVideo.Server.Dbs;
 using eVideo.Server.Models;

@@ -13,7 +13,6 @@ namespace eVideo.ViewModel
     using static eVideo.Server.Db;
     using System;
     using eVideo.Server.Models;
-    using eVideo.Server.Services.Task.VideoInfoTask;
     using SqlSugar;
     using eVideo.Tools.Extension;
 

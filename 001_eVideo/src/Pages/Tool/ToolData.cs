@@ -1,4 +1,3 @@
-using eVideo.Server.Services.Task.VideoInfoTask;
 
 namespace eVideo.Window.ViewModel
 {
@@ -10,7 +9,6 @@ namespace eVideo.Window.ViewModel
     using System.Linq;
     using System.Threading;
     using static eVideo.Server.Db;
-    using eVideo.Server.Model;
     using eVideo.Server.Models;
     using eVideo.Tools.Extension;
     using SqlSugar;

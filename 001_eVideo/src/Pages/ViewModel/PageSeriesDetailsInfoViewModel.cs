@@ -9,7 +9,6 @@ using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper.PaginationPageJumpHelper;
-using eVideo.Tools.Messenger;
 using HandyControl.Controls;
 using SqlSugar;
 using System.Windows;

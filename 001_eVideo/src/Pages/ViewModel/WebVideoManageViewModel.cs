@@ -17,18 +17,13 @@ using eVideo.Window;
 using HandyControl.Controls;
 using SqlSugar;
 using eVideo.Data;
-using eVideo.ApiTmdb;
 using TMDbLib.Client;
 using eVideo.Tools.Helper.PaginationPageJumpHelper;
-using eVideo.Tools.Extension.WPFExtension;
-using ExceptionHandler = eVideo.Tools.Helper.ExceptionHandler;
 
-using eVideo.Client.Vm;
 using eVideo.Data.Model;
 using eVideo.Tools.Helper;
 using System.Windows.Threading;
 using Newtonsoft.Json;
-using eVideo.Tools.Extension.TaskExtension;
 using eVideo.Tools.Extension;
 using eVideo.Tools;
 using eVideo.Server.QueryHelper;

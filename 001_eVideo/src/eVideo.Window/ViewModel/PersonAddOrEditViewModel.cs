@@ -14,7 +14,6 @@ using eVideo.Tools.Extension;
 using eVideo.Tools.Helper;
 using eVideo.UserControl;
 using eVideo.UserControl.ImageClipControl;
-using eVideo.UserControl.MessageBox;
 using eVideo.ViewModel;
 using MessageBox = HandyControl.Controls.MessageBox;
 

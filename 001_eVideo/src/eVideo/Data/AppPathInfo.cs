@@ -1,5 +1,4 @@
 using eVideo.Data.Enum.Base;
-using eVideo.Pages.Data;
 using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Helper;

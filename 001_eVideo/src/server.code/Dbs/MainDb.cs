@@ -1,4 +1,3 @@
-using eVideo.Server.Config;
 using eVideo.Server.Models;
 using eVideo.Server.Models.Abstract;
 using eVideo.Tools.Extension;

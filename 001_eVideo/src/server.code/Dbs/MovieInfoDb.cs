@@ -1,8 +1,6 @@
 using eVideo.MediaCenter;
 using eVideo.Server.Models;
 using eVideo.Server.Models.Abstract;
-using NfoLib.Enum;
-using NfoLib.Models;
 using SqlSugar;
 
 namespace eVideo.Server.Dbs

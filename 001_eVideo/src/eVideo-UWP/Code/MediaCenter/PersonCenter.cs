@@ -1,5 +1,4 @@
 using eVideo.Data;
-using eVideo.Data.Model.Base;
 using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Tools.Helper;

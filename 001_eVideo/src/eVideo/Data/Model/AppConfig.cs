@@ -6,7 +6,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using System.Text.Json.Serialization;
 using System.Windows.Controls;
 using eVideo.Data.Enum.Base;
-using eVideo.Tools.Service;
 using ScraperLib.Model.Enums;
 using System.Windows.Media;
 using CommunityToolkit.Mvvm.Input;

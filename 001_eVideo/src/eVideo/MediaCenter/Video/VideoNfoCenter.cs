@@ -3,7 +3,6 @@ using eVideo.Data.Enum.Base;
 using eVideo.NfoLib;
 using eVideo.NfoLib.Models;
 using eVideo.NfoLib.Models.Abstract;
-using eVideo.Pages.Data;
 using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Server.Models.Json;

@@ -3,9 +3,6 @@ using System.Windows;
 using eVideo.ViewModel;
 using eVideo.MediaCenter;
 using System.Windows.Controls;
-using eVideo.Server.EnumData;
-using eVideo.UserControl.MessageBox;
-using eVideo.UserControl.Controls.Buttons.Windows;
 using EControl.Controls.TabFrame.Interface;
 
 namespace eVideo.Pages

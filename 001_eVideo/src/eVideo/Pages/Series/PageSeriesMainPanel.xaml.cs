@@ -4,9 +4,6 @@ using eVideo.Data;
 using eVideo.ViewModel;
 using eVideo.MediaCenter;
 using System.Windows.Controls;
-using eVideo.Server.EnumData;
-using eVideo.UserControl.MessageBox;
-using eVideo.UserControl.Controls.Buttons.Windows;
 using EControl.Controls.TabFrame.Interface;
 
 namespace eVideo.Pages

@@ -1,10 +1,6 @@
 using System;
-using eVideo.Core;
-using eVideo.Core.Event;
-using eVideo.Core.Helper;
 using eVideo.Data;
 using eVideo.Data.Enum.Base;
-using eVideo.Event;
 using eVideo.ViewModel;
 using HandyControl.Data;
 using System.Windows;

@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using eVideo.Data.Enum.Base;
-using eVideo.Pages.Equipment;
 using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Server.QueryHelper;
@@ -18,7 +17,6 @@ using System.Collections.ObjectModel;
 using System.Collections;
 using System.Linq;
 using System.Windows.Input;
-using static eVideo.Pages.ViewModel.MovieLibraryManageViewModel;
 using static eVideo.Pages.ViewModel.PhotoAlbumManageViewModel;
 using System.Windows;
 using static eVideo.Pages.ViewModel.PersonManageViewModel;

@@ -1,10 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using eVideo.Database.Common;
-using eVideo.Pages.Equipment;
 using static eVideo.Server.Db;
 using eVideo.Server.Models;
-using eVideo.Tools.Enum;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper.PaginationPageJumpHelper;
 using eVideo.UserControl;

@@ -4,7 +4,6 @@ using eVideo.Data.Enum.Base;
 using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Server.QueryHelper;
-using eVideo.Tools.Common;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Helper.PaginationPageJumpHelper;
 using eVideo.UserControl;

@@ -1,4 +1,3 @@
-using eVideo.Controls;
 using eVideo.Data;
 using eVideo.Data.Enum.Base;
 using eVideo.MediaCenter;
@@ -21,7 +20,6 @@ using eVideo.Window;
 using System.Linq.Expressions;
 using eVideo.ViewModel;
 using System.Collections.ObjectModel;
-using eVideo.Data.Session;
 using MovieInfo = eVideo.Server.Models.MovieInfo;
 using MessageBox = HandyControl.Controls.MessageBox;
 

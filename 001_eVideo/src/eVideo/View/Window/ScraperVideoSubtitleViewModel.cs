@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using eVideo.Server.Core.Db;
 using eVideo.Server.Models;
 using eVideo.Data.Model;
 using eVideo.Tools.Extension;

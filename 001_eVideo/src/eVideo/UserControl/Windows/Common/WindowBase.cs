@@ -1,5 +1,4 @@
 using eVideo.Data;
-using eVideo.Data.Models.AppData;
 using eVideo.Tools.Extension;
 using eVideo.Tools.Language;
 using System;

@@ -1,7 +1,5 @@
 using eVideo.Data;
 using eVideo.Data.Enum.Base;
-using eVideo.Data.Interface;
-using eVideo.Server.Common;
 using static eVideo.Server.Db;
 using eVideo.Server.Models;
 using eVideo.Server.Models.Json;
