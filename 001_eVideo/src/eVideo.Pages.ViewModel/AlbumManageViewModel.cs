@@ -11,6 +11,8 @@ using eVideo.Tools.Extension;
 using eVideo.Tools.Helper;
 using eVideo.UserControl;
 using eVideo.Window;
+using Dialog = eVideo.UserControl.Dialog;
+using MessageBox = HandyControl.Controls.MessageBox;
 
 namespace eVideo.Pages.ViewModel;
 

@@ -12,6 +12,8 @@ using eVideo.UserControl;
 using eVideo.Window;
 using System.Collections.ObjectModel;
 using eVideo.Data.Enum.Base;
+using Dialog = eVideo.UserControl.Dialog;
+using MessageBox = HandyControl.Controls.MessageBox;
 using eVideo.Server;
 using eVideo.Server.QueryHelper;
 

@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Button = System.Windows.Controls.Button;
+using MessageBox = HandyControl.Controls.MessageBox;
 
 namespace eVideo.Window;
 

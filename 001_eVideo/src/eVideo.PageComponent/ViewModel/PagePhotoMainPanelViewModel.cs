@@ -17,6 +17,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using eVideo.Window;
 using HandyControl.Tools;
+using Dialog = eVideo.UserControl.Dialog;
 
 namespace eVideo.Pages.ViewModel;
 

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Text.Json;
 using System.Windows;
 using System.Windows.Input;
+using MessageBox = HandyControl.Controls.MessageBox;
 
 namespace eVideo.Window
 {

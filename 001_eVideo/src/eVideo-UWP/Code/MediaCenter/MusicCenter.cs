@@ -25,6 +25,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Window = System.Windows.Window;
+using File = System.IO.File;
 
 namespace eVideo.MediaCenter;
 

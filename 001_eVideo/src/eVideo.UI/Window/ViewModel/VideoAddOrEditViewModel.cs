@@ -24,6 +24,7 @@ using System.Windows;
 using System.Windows.Input;
 using Clipboard = System.Windows.Clipboard;
 using MessageBox = HandyControl.Controls.MessageBox;
+using Dialog = eVideo.UserControl.Dialog;
 using Season = eVideo.Server.Models.Json.Season;
 
 namespace eVideo.Window.ViewModel

@@ -8,6 +8,7 @@ using HandyControl.Controls;
 using System;
 using System.IO;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -20,6 +20,7 @@ using ScraperLib.Model.General.Object;
 using ScraperLib.Model.Interface;
 using ScraperLib.Scraper;
 using MessageBox = HandyControl.Controls.MessageBox;
+using Dialog = eVideo.UserControl.Dialog;
 
 namespace eVideo.Window
 {
