@@ -12,7 +12,6 @@ using eVideo.Data;
 using eVideo.Data.Enum.Base;
 using TMDbLib.Client;
 using System.Linq;
-using static eVideo.Api.LocalScraper.EBookScraper;
 using Newtonsoft.Json;
 using System.IO;
 using eVideo.Tools.Extension;
