@@ -11,5 +11,13 @@ namespace eVideo.UserControl.Dialogs.Controls
             InitializeComponent();
             DataContext = VM;
         }
+
+        /// <summary>
+        /// 取消：不保存，关闭对话框
+        /// </summary>
+        private void UICancel_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as InputTextDialogViewModel)?.Dialog?.Close();
+        }
     }
 }

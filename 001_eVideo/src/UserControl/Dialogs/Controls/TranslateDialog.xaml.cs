@@ -10,5 +10,13 @@ namespace eVideo.UserControl.Dialogs.Controls
             DataContext = new TranslateDialogViewModel(originalStrValue);
             InitializeComponent();
         }
+
+        /// <summary>
+        /// 取消：不保存，关闭对话框
+        /// </summary>
+        private void UICancel_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as TranslateDialogViewModel)?.Dialog?.Close();
+        }
     }
 }
