@@ -158,7 +158,7 @@ public partial class ScraperWindow : HandyControl.Controls.Window
                 return;
             }
 
-            Application.Current.Dispatcher.Invoke(() => UIDataGrid.ItemsSource = res);
+            Application.Current.Dispatcher.Invoke(() => UIDataGrid.ItemsSource = (System.Collections.IEnumerable)res);
         }, View, "请稍后！");
     }
 

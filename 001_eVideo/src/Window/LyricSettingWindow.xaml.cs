@@ -133,7 +133,7 @@ namespace eVideo.Window
                 .Convert(UIColor2.Fill, null, null, null);
             Data.GlobalData.MusicConfig.LyricWindowFontFamily = UIShowLyric.FontFamily; 
             Data.GlobalData.MusicConfig.LyricWindowFontSize = UIFontSize.Value;
-            ViewModel.ViewModelLocator.Instance.PageMusicPlayer?.LyricShowWindow?.SetConfig();
+            eVideo.ViewModel.ViewModelLocator.Instance.PageMusicPlayer?.LyricShowWindow?.SetConfig();
             this.Close();
         }
 

@@ -55,8 +55,8 @@ public class PhotoCenter
 					using (MagickImage image = new MagickImage(fileInfo))
 					{
 						if (image.Format == MagickFormat.Unknown) return null; //如果不支持格式则跳过
-						photo.Height = image.Width;
-						photo.Width = image.Height;
+						photo.Height = (int)image.Height;
+						photo.Width = (int)image.Width;
 						photo.Extension = image.Format.ToString().ToLower();
 						var size = new MagickGeometry(180, 180);
 						////允许裁剪
