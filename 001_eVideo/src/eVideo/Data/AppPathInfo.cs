@@ -222,7 +222,7 @@ namespace eVideo.Data {
             string folder = "";
             foreach (string path in subfolder) {
                 if (!string.IsNullOrEmpty(path)) {
-                    folder += path + "\\";
+                    folder += path + Path.DirectorySeparatorChar;
                 }
             }
             var folder2 = AppDomain.CurrentDomain.BaseDirectory + folder;
@@ -267,7 +267,7 @@ namespace eVideo.Data {
         /// </summary>
         /// <param name="editDialogType">编辑对话框类型</param>
         internal static string GetEditTagHistroyJson(EditTagType editDialogType) {
-            return $"{EditTagHistory}\\{editDialogType}.json";
+            return $"{EditTagHistory}{Path.DirectorySeparatorChar}{editDialogType}.json";
         }
 
         /// <summary>
@@ -432,7 +432,7 @@ namespace eVideo.Data {
         /// </summary>
         /// <param name="dbName">当前副数据库的名称（后缀不要带）</param>
         internal static string GetLocalSubDBFilePath(string dbName) {
-            return LocalDBSubFolder + "\\" + dbName + ".esql";
+            return LocalDBSubFolder + Path.DirectorySeparatorChar + dbName + ".esql";
         }
         internal static string GetLocalBaseInfoDB() {
             return LocalBaseInfoDBFolder + "BaseInfo.db";
