@@ -1,8 +1,8 @@
-using CommunityToolkit.Mvvm.ComponentModel;
+using GalaSoft.MvvmLight;
 using System;
 namespace eVideo.Tools.Helper.PaginationPageJumpHelper
 {
-    public class PageInfo : ObservableObject
+    public class PageInfo : ViewModelBase
     {
 
         public int _ItemCount;
@@ -94,9 +94,9 @@ namespace eVideo.Tools.Helper.PaginationPageJumpHelper
             this.PageCount = this._PageCount;
             this.ItemCount = this._ItemCount;
             this.PageIndex = this.PageIndexBeFore;
-            OnPropertyChanged("PageCount");
-            OnPropertyChanged("ItemCount");
-            OnPropertyChanged("PageIndex");
+            RaisePropertyChanged("PageCount");
+            RaisePropertyChanged("ItemCount");
+            RaisePropertyChanged("PageIndex");
         }
     }
 }
