@@ -1,22 +1,28 @@
 using eVideo.Data;
 using eVideo.Server;
-using eVideo.Server.Models.Config;
+using eVideo.Server.Models;
 
 namespace eVideo.Tests.Program;
 
-public class StartTests
+[Collection(ProgramCollection.Name)]
+public class StartTests(ProgramData data)
 {
     [Fact]
-    public void InitializeDb_OnEmptyDataFolder_CreatesDatabasesAndUpgrades()
+    public void InitializeDb_OnEmptyDataFolder_CreatesEveryDatabaseAndUpgrades()
     {
-        var dir = Directory.CreateTempSubdirectory("evideo").FullName + Path.DirectorySeparatorChar;
-        AppContext.SetData("APP_CONTEXT_BASE_DIRECTORY", dir);
-
-        Db.InitializeDb(new DbConfig());
-        Db.UpgradeDatabase();
-
+        Assert.StartsWith(data.Folder, Db.MainDb.ConnectionString);
         Assert.True(File.Exists(Db.MainDb.ConnectionString));
-        Assert.StartsWith(dir, Db.MainDb.ConnectionString);
-        Assert.True(Db.MainDb.ORM.Queryable<eVideo.Server.Models.Patch>().Any());
+        // 每个副数据库在首次使用时建表
+        Assert.False(Db.MusicDb.GetQueryable().Any());
+        Assert.False(Db.PersonDb.GetQueryable().Any());
+        Assert.False(Db.PhotoDb.GetQueryable().Any());
+        Assert.False(Db.MovieInfoDb.GetQueryable().Any());
+        Assert.False(Db.TvShowInfoDb.GetQueryable().Any());
+        Assert.False(Db.WebVideoDb.GetQueryable().Any());
+        Assert.False(Db.BookDb.GetQueryable().Any());
+        foreach (var db in new[] { "music", "person", "photo", "movie", "tvshow", "webvideo", "book" })
+            Assert.True(File.Exists(AppPathInfo.GetLocalSubDBFilePath(db)), db);
+        // 升级补丁已全部登记
+        Assert.Equal(7, Db.MainDb.ORM.Queryable<Patch>().Count());
     }
 }
