@@ -403,6 +403,7 @@ public class BookManageViewModel : ObservableRecipient
     /// </summary>
     public ICommand SetOrderCommand => new Lazy<RelayCommand<bool?>>(() => new(p =>
         {
+            QueryHelper.IsOrder = true;
             QueryHelper.OrderByType = p.Value ? OrderByType.Asc : OrderByType.Desc;
             Jump(1);
         }))

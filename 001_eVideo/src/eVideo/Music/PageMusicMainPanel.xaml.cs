@@ -552,5 +552,17 @@ namespace eVideo.Pages
         {
             UISortPopup.IsOpen = true;
         }
+        /// <summary>
+        /// 菜单=》歌曲：选择排序字段（再次选择同一字段时切换升序/降序）
+        /// </summary>
+        private void UISelectOrder_Click(object sender, RoutedEventArgs e)
+        {
+            var config = GlobalData.OrderByConfig.OrderConfigMusic;
+            var field = (string)((FrameworkElement)sender).Tag;
+            config.OrderByType = config.OrderField == field && config.OrderByType == SqlSugar.OrderByType.Desc ? SqlSugar.OrderByType.Asc : SqlSugar.OrderByType.Desc;
+            config.OrderField = field;
+            UISortPopup.IsOpen = false;
+            ViewModelLocator.Instance.PageMusicMainPanel.ReLoadCommand.Execute(false);
+        }
     }
 }

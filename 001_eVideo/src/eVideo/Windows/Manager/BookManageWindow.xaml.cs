@@ -43,6 +43,7 @@ namespace eVideo.Window
         /// <param name="e"></param>
         private void UIPageNavi_PageUpdated(object sender, FunctionEventArgs<int> e)
         {
+            VM?.PageJumpHelper.PageUpdatedCmd.Execute(e);
             if (UIDataGrid.Items.Count > 0)
             {
                 UIDataGrid.ScrollIntoView(UIDataGrid.Items[0]);

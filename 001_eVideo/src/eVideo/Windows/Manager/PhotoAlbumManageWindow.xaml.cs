@@ -35,6 +35,7 @@ namespace eVideo.Window
         #region 翻页导航
         private void UIPageNavi_PageUpdated(object sender, FunctionEventArgs<int> e)
         {
+            VM?.PageJumpHelper.PageUpdatedCmd.Execute(e);
             if (UIDataGrid.Items.Count > 0)
             {
                 UIDataGrid.ScrollIntoView(UIDataGrid.Items[0]);
