@@ -27,4 +27,12 @@ public partial class ControlVideoScreenPanel : HandyControl.Controls.SimplePanel
     {
         UIStarSelect.Visibility = Visibility.Collapsed;
     }
+
+    /// <summary>
+    /// 按星级筛选：评分不低于所选星级
+    /// </summary>
+    private void UIStarSelect_ValueChanged(object sender, HandyControl.Data.FunctionEventArgs<double> e)
+    {
+        (DataContext as PageVideoMainPanelViewModel)?.SetVideoRatingByEventCommand.Execute(e);
+    }
 }

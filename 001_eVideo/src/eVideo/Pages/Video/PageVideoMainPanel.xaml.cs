@@ -167,7 +167,19 @@ public partial class PageVideoMainPanel : HandyControl.Controls.SimplePanel, ECo
     {
         if (GlobalData.Config.VideoMainPageLoadMode == Data.Enum.Base.VideoMainPageLoadMode.Pagination)
         {
+            ViewModelLocator.Instance.PageVideoMainPanelViewModel.PageJumpHelper.PageUpdatedCmd.Execute(e);
             SetMainVideoScrollToTop();
+        }
+    }
+
+    /// <summary>
+    /// 切换影视频道
+    /// </summary>
+    private void UIChannelItem_Click(object sender, RoutedEventArgs e)
+    {
+        if ((sender as FrameworkElement)?.DataContext is Data.Model.VideoChannel channel)
+        {
+            ViewModelLocator.Instance.PageVideoMainPanelViewModel.SetCurrentChannel(channel.Name);
         }
     }
 

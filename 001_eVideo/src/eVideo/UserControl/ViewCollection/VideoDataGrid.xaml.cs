@@ -333,10 +333,10 @@ namespace eVideo.UserControl
                             {
                                 try
                                 {
-                                    MovieInfo movieInfo =VideoCenter.GetMovieInfo(video.Path);
-                                    if (movieInfo != null)
+                                    var tvShowInfo = VideoCenter.GetTvShowInfo(video.Path);
+                                    if (tvShowInfo != null)
                                     {
-                                        MovieInfoDb.SaveMovieInfo(movieInfo, video);
+                                        TvShowInfoDb.SaveTvShowInfo(tvShowInfo, video);
                                     }
                                     
                                 }
