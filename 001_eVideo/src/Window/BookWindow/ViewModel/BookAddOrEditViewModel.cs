@@ -155,7 +155,7 @@ public class BookAddOrEditViewModel : ObservableRecipient
 
 	    if (EditMode == EditMode.Create)
 	    {
-		    ViewModelLocator.Instance.PageBookMainPanel.PageJumpHelper.Collection?.Insert(0, CurrentBook.Clone());
+		    ViewModelLocator.Instance.PageBookMainPanel.PageJumpHelper?.Collection?.Insert(0, CurrentBook.Clone());
 	    }
 
 	    EditMode = EditMode.Save;
