@@ -91,7 +91,7 @@ namespace eVideo.Pages
 
         private void Pagination_PageUpdated(object sender, FunctionEventArgs<int> e)
         {
-
+            ViewModelLocator.Instance.PageSeriesDetailsInfo.PageJumpHelper.PageUpdatedCmd.Execute(e);
         }
     }
 }

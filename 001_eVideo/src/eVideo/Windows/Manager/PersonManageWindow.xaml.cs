@@ -28,6 +28,8 @@ namespace eVideo.Window
             Title = "明星管理";
             Dialog.SetToken(this, GlobalConstValue.RandomToken);
             VM = new(this);
+            //排序命令按 ID 升序/降序
+            VM.QueryPersonHelper.IsOrder = true;
             VM.JumpAsync(1);
             DataContext = VM;
         }
@@ -40,6 +42,7 @@ namespace eVideo.Window
         /// <param name="e"></param>
         private void UIPageNavi_PageUpdated(object sender, FunctionEventArgs<int> e)
         {
+            VM?.PageJumpHelper.PageUpdatedCmd.Execute(e);
             if (UIDataGrid.Items.Count > 0)
             {
                 UIDataGrid.ScrollIntoView(UIDataGrid.Items[0]);

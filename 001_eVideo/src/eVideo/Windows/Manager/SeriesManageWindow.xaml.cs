@@ -26,6 +26,8 @@ namespace eVideo.Window
             base.OnContentRendered(e);
             Title = "系列管理";
             VM = new(this);
+            //排序命令按 ID 升序/降序
+            VM.QueryHelper.IsOrder = true;
             VM.JumpAsync(1);
             DataContext = VM;
         }
@@ -35,6 +37,7 @@ namespace eVideo.Window
         #region 翻页导航
         private void UIPageNavi_PageUpdated(object sender, FunctionEventArgs<int> e)
         {
+            VM?.PageJumpHelper.PageUpdatedCmd.Execute(e);
             if (UIDataGrid.Items.Count > 0)
             {
                 UIDataGrid.ScrollIntoView(UIDataGrid.Items[0]);
