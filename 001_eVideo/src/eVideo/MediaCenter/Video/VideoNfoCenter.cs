@@ -188,7 +188,7 @@ namespace eVideo.MediaCenter {
             }
             //NFO
             if (isExNfo) {
-                string nfoPath = folderPath + "\\" + nfoName;
+                string nfoPath = Path.Combine(folderPath, nfoName);
                 try {
                     if (isOverwrite || !File.Exists(nfoPath)) {
                         if (!video.IsCollection) {
@@ -207,7 +207,7 @@ namespace eVideo.MediaCenter {
                     string imagePath = AppPathInfo.GetVideoItemImagePathByID(VideoGetImagePathMode.Poster, video.ID);
                     if (File.Exists(imagePath)) {
                         string posterName = isPosterUseTitleName ? titleName + "-poster.jpg" : "poster.jpg";
-                        string posterPath = folderPath + "\\" + posterName;
+                        string posterPath = Path.Combine(folderPath, posterName);
                         File.Copy(imagePath, posterPath, isOverwrite);
                     }
                 }
@@ -216,7 +216,7 @@ namespace eVideo.MediaCenter {
                     string imagePath = AppPathInfo.GetVideoItemImagePathByID(VideoGetImagePathMode.Background, video.ID);
                     if (File.Exists(imagePath)) {
                         string posterName = isThumbUseTitleName ? titleName + "-thumb.jpg" : "thumb.jpg";
-                        string posterPath = folderPath + "\\" + posterName;
+                        string posterPath = Path.Combine(folderPath, posterName);
                         File.Copy(imagePath, posterPath, isOverwrite);
                     }
                 }
@@ -225,7 +225,7 @@ namespace eVideo.MediaCenter {
                     string imagePath = AppPathInfo.GetVideoItemImagePathByID(VideoGetImagePathMode.Logo, video.ID);
                     if (File.Exists(imagePath)) {
                         string posterName = isLogoUseTitleName ? titleName + "-logo.png" : "logo.png";
-                        string posterPath = folderPath + "\\" + posterName;
+                        string posterPath = Path.Combine(folderPath, posterName);
                         File.Copy(imagePath, posterPath, isOverwrite);
                     }
                 }
