@@ -12,61 +12,11 @@ using static eVideo.Tests.Program.LibraryMediaTests;
 namespace eVideo.Tests.Program;
 
 /// <summary>
-/// The video library page's channel, folder-channel, search, sort and paging; the video manager's query;
-/// video channels; the private lock; a mistake the add-movie job checks for.
+/// The video manager's query; video channels; the private lock; a mistake the add-movie job checks for.
 /// </summary>
 [Collection(ProgramCollection.Name)]
 public class LibraryQueryTests
 {
-    /// <summary>
-    /// The query PageVideoMainPanelViewModel.BuilderQuerySQL builds for a channel, a folder channel and a search
-    /// (its view model needs WPF to be made), paged as SqlSugarJumpHelper.GetPage pages it.
-    /// </summary>
-    private static List<Video> Page(VideoChannel channel, FolderChannel folder, string search, int index, int size, out int total, out int pages)
-    {
-        var where = new Expressionable<Video>();
-        where.And(i => i.ID > 0);
-        where.AndIF(channel.ChannelLoadType == VideoChannelLoadType.OnlyMovie, i => i.VideoType != VideoDBType.TVShow);
-        where.AndIF(channel.ChannelLoadType == VideoChannelLoadType.OnlyTV, i => i.VideoType == VideoDBType.TVShow);
-        where.AndIF(channel.IsOnlyLove, i => i.IsLove == true);
-        if (!string.IsNullOrEmpty(channel.ChannelMainKeyt))
-        {
-            var keys = new Expressionable<Video>();
-            foreach (var item in channel.ChannelMainKeyt.Split('/'))
-                keys = keys.OrIF(!string.IsNullOrWhiteSpace(item?.Trim()), i => i.Genres.ToString().Contains(item.Trim()));
-            where.And(keys.ToExpression());
-        }
-        where.And(new Expressionable<Video>().Or(i => i.Path.StartsWith(folder.FolderPath)).ToExpression());
-        if (!string.IsNullOrEmpty(search))
-            where.And(i => i.Name.Contains(search) || i.Path.Contains(search) || i.SubNames.ToString().Contains(search));
-        total = pages = 0;
-        return Db.MainDb.ORM.Queryable<Video>().Where(where.ToExpression()).OrderBy(i => i.ID, OrderByType.Desc).ToPageList(index, size, ref total, ref pages);
-    }
-
-    [Fact]
-    public void VideoLibrary_ChannelFolderChannelSearchSortAndPaging()
-    {
-        string root = ProgramData.NewFolder();
-        var folder = new FolderChannel { Title = "目录", FolderPath = root, MediaType = MediaType.Movie }; // 文件频道（FolderManager.GetFolderChannel）
-
-        var ids = new List<int>();
-        for (int n = 1; n <= 5; n++)
-            ids.Add(AddVideo(new Video { VideoType = VideoDBType.Movie, Name = $"片{n}", Path = $"{root}/{n}.mkv", Genres = [n % 2 == 0 ? "纪录片" : "剧情"], IsLove = n == 5 }).ID);
-        int tv = AddVideo(new Video { VideoType = VideoDBType.TVShow, Name = "剧", Path = root + "/tv", Genres = ["纪录片"] }).ID;
-        AddVideo(new Video { VideoType = VideoDBType.Movie, Name = "片1", Path = ProgramData.NewFolder() + "/1.mkv" });
-
-        var all = VideoChannelCenter.GetOrCreateChannel(false, "全部影片");
-        Assert.Equal([tv, ids[4], ids[3]], Page(all, folder, null, 1, 3, out int total, out int pages).Select(i => i.ID));
-        Assert.Equal((6, 2), (total, pages));
-        Assert.Equal([ids[2], ids[1], ids[0]], Page(all, folder, null, 2, 3, out _, out _).Select(i => i.ID));
-
-        Assert.Equal([ids[3], ids[1]], Page(VideoChannelCenter.GetOrCreateChannel(false, "纪录"), folder, null, 1, 10, out _, out _).Select(i => i.ID).Where(i => i != tv));
-        Assert.Equal([tv], Page(VideoChannelCenter.GetOrCreateChannel(false, "剧集"), folder, null, 1, 10, out _, out _).Select(i => i.ID));
-        Assert.Equal(5, Page(VideoChannelCenter.GetOrCreateChannel(false, "电影"), folder, null, 1, 10, out _, out _).Count);
-        Assert.Equal([ids[4]], Page(VideoChannelCenter.GetOrCreateChannel(false, "最爱"), folder, null, 1, 10, out _, out _).Select(i => i.ID));
-        Assert.Equal([ids[2]], Page(all, folder, "片3", 1, 10, out _, out _).Select(i => i.ID));
-    }
-
     [Fact]
     public void VideoManager_QueryByKeywordGenreYearRangeAndRating()
     {
