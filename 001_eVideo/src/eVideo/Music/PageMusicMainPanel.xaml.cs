@@ -99,6 +99,7 @@ namespace eVideo.Pages
 
         private void Pagination_PageUpdated(object sender, FunctionEventArgs<int> e)
         {
+            ViewModelLocator.Instance.PageMusicMainPanel.PageJumpHelper.PageUpdatedCmd.Execute(e);
         }
 
         /// <summary>

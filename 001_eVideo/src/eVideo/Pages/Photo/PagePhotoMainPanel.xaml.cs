@@ -45,6 +45,7 @@ namespace eVideo.Pages
         /// <param name="e"></param>
         void UIPagination_PageUpdated(object sender, HandyControl.Data.FunctionEventArgs<int> e)
         {
+            ViewModelLocator.Instance.PhotoMainPanelViewModel.PageJumpHelper?.PageUpdatedCmd.Execute(e);
             SetMainVideoScrollToTop();
         }
         /// <summary>
@@ -79,6 +80,19 @@ namespace eVideo.Pages
         private void UISortBtn_Click(object sender, RoutedEventArgs e)
         {
             UISortPopup.IsOpen = true;
+        }
+
+        /// <summary>
+        /// 选择排序字段（再次选择同一字段时切换升序/降序）
+        /// </summary>
+        private void UISelectOrder_Click(object sender, RoutedEventArgs e)
+        {
+            var config = GlobalData.OrderByConfig.OrderConfigPhoto;
+            var field = (string)((FrameworkElement)sender).Tag;
+            config.OrderByType = config.OrderField == field && config.OrderByType == SqlSugar.OrderByType.Desc ? SqlSugar.OrderByType.Asc : SqlSugar.OrderByType.Desc;
+            config.OrderField = field;
+            UISortPopup.IsOpen = false;
+            ViewModelLocator.Instance.PhotoMainPanelViewModel.ReLoadCommand.Execute(null);
         }
 
         /// <summary>
