@@ -120,7 +120,7 @@ public class PersonAddOrEditViewModel : ObservableRecipient
             }
         }
 
-        if (EditMode == EditMode.Create) ViewModelLocator.Instance.PagePersonMainPanel.PageJumpHelper.Collection?.Insert(0, (Person)CurrentPerson.Clone());
+        if (EditMode == EditMode.Create && ViewModelLocator.Instance.PagePersonMainPanel.PageJumpHelper.Collection?.Count > 0) ViewModelLocator.Instance.PagePersonMainPanel.PageJumpHelper.Collection.Insert(0, (Person)CurrentPerson.Clone());
 
         EditMode = EditMode.Save;
 

@@ -48,6 +48,7 @@ namespace eVideo.Pages
 
         private void Pagination_PageUpdated(object sender, FunctionEventArgs<int> e)
         {
+            ViewModelLocator.Instance.PagePersonMainPanel.PageJumpHelper.PageUpdatedCmd.Execute(e);
         }
         //人员-综合
         private void UIMainVideoScrollviewer_Initialized(object sender, EventArgs e)
@@ -83,6 +84,19 @@ namespace eVideo.Pages
         private void UISortBtn_Click(object sender, RoutedEventArgs e)
         {
             UISortPopup.IsOpen = true;
+        }
+
+        /// <summary>
+        /// 选择排序字段（再次选择同一字段时切换升序/降序）
+        /// </summary>
+        private void UISelectOrder_Click(object sender, RoutedEventArgs e)
+        {
+            var config = GlobalData.OrderByConfig.OrderConfigPerson;
+            var field = (string)((FrameworkElement)sender).Tag;
+            config.OrderByType = config.OrderField == field && config.OrderByType == SqlSugar.OrderByType.Desc ? SqlSugar.OrderByType.Asc : SqlSugar.OrderByType.Desc;
+            config.OrderField = field;
+            UISortPopup.IsOpen = false;
+            ViewModelLocator.Instance.PagePersonMainPanel.Jump(1);
         }
     }
 }
