@@ -243,6 +243,7 @@ public partial class PageTvShowDetailsInfo : SimplePanel, ITabPage
 
     private void UIPagination_PageUpdated(object sender, HandyControl.Data.FunctionEventArgs<int> e)
     {
+        ViewModel.PageJumpHelper.PageUpdatedCmd.Execute(e);
         int height = GlobalData.Config.TvShowSeasonViewMode == TvShowSeasonViewMode.Easy ? 400 : 600;
 
         if (UIMainScrollViewer.VerticalOffset > height)

@@ -63,6 +63,7 @@ namespace eVideo.Pages
 
         private void Pagination_PageUpdated(object? sender, FunctionEventArgs<int> e)
         {
+            ViewModel.PageJumpHelper.PageUpdatedCmd.Execute(e);
             if (UIWebEpisodeListDataGrid.Items.Count > 0)
             {
                 UIWebEpisodeListDataGrid.ScrollIntoView(UIWebEpisodeListDataGrid.Items[0]);
