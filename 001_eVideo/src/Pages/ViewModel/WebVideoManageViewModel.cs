@@ -184,7 +184,7 @@ public class WebVideoManageViewModel:ObservableRecipient
         WebVideoAddOrEditWindow w = new WebVideoAddOrEditWindow(EditMode.Edit, t);
         w.ShowDialog();
         if (w.VM.EditMode == EditMode.Save)
-            t = w.VM.CurrentWebVideo;
+            UpdateUI(w.VM.CurrentWebVideo);
        
         w = null;
 

@@ -134,7 +134,7 @@ public partial class VideoSeriesAddOrEditWindow
             eVideo.MediaCenter.VideoSeriesCenter.SaveSeriesPosterByHasVideoPoster(VM.CurrentSeries);
         }
 
-        if (VM.EditMode == eVideo.Data.Enum.Base.EditMode.Add)
+        if (VM.EditMode == eVideo.Data.Enum.Base.EditMode.Add && eVideo.ViewModel.ViewModelLocator.Instance.PageSeriesMainPanel.PageJumpHelper.Collection.Count > 0)
         {
             eVideo.ViewModel.ViewModelLocator.Instance.PageSeriesMainPanel.PageJumpHelper.Collection.Insert(0, (Server.Models.Series)VM.CurrentSeries.Clone());
         }

@@ -110,7 +110,7 @@ public class WebVideoAddOrEditViewModel : ObservableRecipient
             }
         }
 
-        if (EditMode == EditMode.Add)
+        if (EditMode == EditMode.Add && ViewModelLocator.Instance.PageWebVideoMainPanelViewModel.PageJumpHelper?.Collection?.Count > 0)
         {
             ViewModelLocator.Instance.PageWebVideoMainPanelViewModel.PageJumpHelper?.Collection?.Insert(0, CurrentWebVideo.Clone());
         }

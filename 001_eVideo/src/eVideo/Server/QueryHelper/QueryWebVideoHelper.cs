@@ -35,7 +35,7 @@ namespace eVideo.Server.QueryHelper
 
             if (!WhereEpisodesKey.IsNothing())
             {
-                exp.SetWheres(ConvertHelper.StringSplitMultiArray(WhereEpisodesKey, "/"), (o, v) => o.And(i => i.Episodes.ToString().Contains(v)));
+                exp.SetWheres(ConvertHelper.StringSplitMultiArray(WhereEpisodesKey, "/"), (o, v) => o.And(i => i.Title.Contains(v) || i.Episodes.ToString().Contains(v)));
             }
 
             if (!WhereObj.Genre.IsNothing())
