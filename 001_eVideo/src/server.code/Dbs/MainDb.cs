@@ -272,7 +272,7 @@ namespace eVideo.Server.Dbs
                 }
             }
 
-            video.FileSize = Tools.Helper.FileSizeConverHelper.HumanReadableFilesize(movieInfo?.FileLength ?? "0");
+            video.FileSize = Tools.Helper.FileSizeConverHelper.HumanReadableFilesize(movieInfo?.FilePath ?? "");
             video.Pixel = movieInfo?.MetaData?.PrimaryVideoStream?.Height ?? 0;
             video.Timer = (new Resources.Styles.Convert.ConvertTimeSpanToMinString().Convert(movieInfo?.MetaData?.Duration, default, default, default)).ToString();
 

@@ -82,7 +82,7 @@ namespace eVideo.MediaCenter {
         public static bool TryConvertNFOToSetVideo(Video video, string NFOPath, bool isAsk, bool isGetMovieInfo, out MovieInfo? movieInfo) {
             movieInfo = null;
             if (File.Exists(NFOPath)) {//NFO文件存在
-                if (!isAsk || MessageBox.Ask("发现NFO信息文件，是否导入？", "导入NFO") == System.Windows.MessageBoxResult.Yes) {
+                if (!isAsk || MessageBox.Ask("发现NFO信息文件，是否导入？", "导入NFO") == System.Windows.MessageBoxResult.OK) {
                     //创建NFO解析对象
                     BaseNfoItem nfo = !video.IsCollection ? new MovieNfo() : new TvShowNfo();
                     //解析路径
