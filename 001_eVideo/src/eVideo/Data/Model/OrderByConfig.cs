@@ -13,6 +13,7 @@ public class OrderByConfig
 {
     public static readonly string OrderByConfigSavePath = AppPathInfo.AppConfigFolder + "OrderByConfig.json";
 
+    public OrderConfig OrderConfigVideo { get; set; }
     public OrderConfig OrderConfigSeries { get; set; }
     public OrderConfig OrderConfigPerson { get; set; }
     public OrderConfig OrderConfigMusic { get; set; }
@@ -27,6 +28,7 @@ public class OrderByConfig
     /// </summary>
     public void InitOption()
     {
+        OrderConfigVideo = OrderConfig.Init(OrderConfigVideo, ("ID", "添加时间"), ("Name", "名称"), ("Year", "年份"), ("Rating", "评分"), ("LastPlayDate", "播放时间"));
         OrderConfigSeries = OrderConfig.Init(OrderConfigSeries, ("ID", "添加时间"), ("Name", "名称"));
         OrderConfigPerson = OrderConfig.Init(OrderConfigPerson, ("ID", "添加时间"), ("Name", "姓名"));
         OrderConfigMusic = OrderConfig.Init(OrderConfigMusic, ("ID", "添加时间"), ("Title", "标题"), ("Album", "专辑"), ("FileName", "文件名"), ("LastWriteTime", "修改时间"));

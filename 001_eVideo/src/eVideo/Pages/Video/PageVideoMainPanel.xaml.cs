@@ -204,6 +204,16 @@ public partial class PageVideoMainPanel : HandyControl.Controls.SimplePanel, ECo
         UISortPopup.IsOpen = true;
     }
 
+    private void UISelectOrder_Click(object sender, RoutedEventArgs e)
+    {
+        var config = GlobalData.OrderByConfig.OrderConfigVideo;
+        var field = (string)((FrameworkElement)sender).Tag;
+        config.OrderByType = config.OrderField == field && config.OrderByType == SqlSugar.OrderByType.Desc ? SqlSugar.OrderByType.Asc : SqlSugar.OrderByType.Desc;
+        config.OrderField = field;
+        UISortPopup.IsOpen = false;
+        ViewModelLocator.Instance.PageVideoMainPanelViewModel.JumpAsync(1);
+    }
+
     private void UIScreenBtn_Click(object sender, RoutedEventArgs e)
     {
         UIScreenPopup.IsOpen = true;

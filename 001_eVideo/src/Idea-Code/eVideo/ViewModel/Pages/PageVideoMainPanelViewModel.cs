@@ -1145,7 +1145,7 @@ namespace eVideo.Pages.ViewModel
                     .Select(g => g.Min(i => i.ID)).ToList();
                 queryable = queryable.Where(i => SqlFunc.IsNullOrEmpty(i.GroupName) || firstIds.Contains(i.ID));
             }
-            return queryable.OrderBy(i => i.ID, OrderByType.Desc);
+            return queryable.OrderBy(GlobalData.OrderByConfig.OrderConfigVideo.GetOrderByString());
         }
 
         /// <summary>
