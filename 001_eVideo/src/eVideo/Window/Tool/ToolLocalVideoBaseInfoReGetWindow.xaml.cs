@@ -1,9 +1,7 @@
 using eVideo.Data.Enum.Base;
 using eVideo.MediaCenter;
-using eVideo.Resources.Styles.Convert;
 using eVideo.Server.Models;
 using eVideo.Tools.Extension;
-using eVideo.Tools.Helper;
 using System;
 using System.Linq;
 using System.Threading;
@@ -66,7 +64,7 @@ namespace eVideo.Window
         }
 
         /// <summary>
-        /// 重新获取电影的文件信息，更新影视的大小、分辨率、时长并保存媒体信息
+        /// 重新获取电影的文件信息，按影视库的保存方式更新影视与媒体信息
         /// </summary>
         private static bool ReGetMovieInfo(Video video)
         {
@@ -75,18 +73,13 @@ namespace eVideo.Window
             {
                 return false;
             }
-
             video.FetchVideoImage(VideoGetImagePathMode.Poster);
-            video.FileSize = FileSizeConverHelper.HumanReadableFilesize(movieInfo.FilePath);
-            video.Pixel = movieInfo.MetaData?.PrimaryVideoStream?.Height ?? 0;
-            video.Timer = new ConvertTimeSpanToMinString().Convert(movieInfo.MetaData?.Duration, default, default, default)?.ToString();
-            MainDb.GetUpdateable(video).UpdateColumns(i => new { i.FileSize, i.Pixel, i.Timer }).ExecuteCommand();
-            MovieInfoDb.SaveMovieInfo(movieInfo, video);
+            MainDb.SaveVideoWithMovieInfo(video, movieInfo);
             return true;
         }
 
         /// <summary>
-        /// 重新获取剧集目录的季与集，更新影视的单集时长并保存剧集信息
+        /// 重新获取剧集目录的季与集，按影视库的保存方式更新影视与剧集信息
         /// </summary>
         private static bool ReGetTvShowInfo(Video video)
         {
@@ -95,16 +88,8 @@ namespace eVideo.Window
             {
                 return false;
             }
-
             video.FetchVideoImage(VideoGetImagePathMode.Poster);
-            var firstEpisode = tvShowInfo.Seasons?.FirstOrDefault()?.Episodes?.FirstOrDefault();
-            if (firstEpisode != null)
-            {
-                var duration = firstEpisode.Duration ?? VideoCenter.GetMovieMetaData(firstEpisode.FilePath, false)?.Duration;
-                video.Timer = duration == null ? "" : "单集：" + new ConvertTimeSpanToMinString().Convert(duration, default, default, default);
-                MainDb.GetUpdateable(video).UpdateColumns(i => new { i.Timer }).ExecuteCommand();
-            }
-            TvShowInfoDb.SaveTvShowInfo(tvShowInfo, video);
+            MainDb.SaveVideoWithTvShowInfo(video, tvShowInfo);
             return true;
         }
 
