@@ -116,7 +116,7 @@ namespace eVideo.MediaCenter
 
             }
 
-            while (Folders.Count > 0 || CurrentTaskCount > 0)
+            while (CurrentTaskCount > 0 || Folders.Count > 0)
             {
                 if (ScanClientOption.CancellationToken?.IsCancellationRequested ?? false)
                 {

@@ -1,5 +1,6 @@
 using eVideo.Data;
 using eVideo.Data.Enum.Base;
+using eVideo.Data.Model;
 using LiteDB;
 
 namespace eVideo.Server.LiteDb
@@ -9,6 +10,13 @@ namespace eVideo.Server.LiteDb
     /// </summary>
     public static class FolderIndexDb
     {
+        static FolderIndexDb()
+        {
+            // LiteDB 先登记类型映射、后填充其成员：多个扫描任务首次同时读写索引时会拿到不完整的映射
+            // （读出的记录缺字段、写入丢字段），所以在交给扫描任务之前先建好
+            BsonMapper.Global.Entity<FolderScanIndex>();
+        }
+
         /// <summary>
         /// 打开某个媒体目录的索引库。以共享方式打开：文件只在每次读写时占用，
         /// 同一目录可同时被多个实例打开（扫描前检查与扫描时写入）
