@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ScraperLib.Model.General.Object;
 using ScraperLib.Model.Helper;
-using ScraperLib.Model.General.Results;
 
 namespace ScraperLib.Scrapers.Baidu
 {

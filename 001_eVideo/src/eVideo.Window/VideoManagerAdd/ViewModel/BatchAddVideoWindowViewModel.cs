@@ -9,7 +9,6 @@ using eVideo.UserControl;
 using ScraperLib;
 using ScraperLib.Model.Enums;
 using ScraperLib.Model.General.Object;
-using ScraperLib.Services.MetaData;
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.IO;

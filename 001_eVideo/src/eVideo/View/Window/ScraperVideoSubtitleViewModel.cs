@@ -18,7 +18,6 @@ using HandyControl.Expression.Media;
 using ScraperLib;
 using ScraperLib.Model.General.Object;
 using ScraperLib.Model.Interface;
-using ScraperLib.Scraper;
 using MessageBox = HandyControl.Controls.MessageBox;
 using Dialog = eVideo.UserControl.Dialog;
 
