@@ -55,6 +55,8 @@ namespace eVideo.Pages
         /// <param name="e"></param>
         private void OpenBtnContextMenu_Click(object sender, RoutedEventArgs e)
         {
+            // 从代码打开的菜单没有放置目标，也就取不到按钮的 DataContext
+            (sender as Button).ContextMenu.PlacementTarget = sender as Button;
             (sender as Button).ContextMenu.IsOpen = true;
         }
 

@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using eVideo.Data;
 using eVideo.Data.Enum.Base;
 using eVideo.MediaCenter;
 using eVideo.Server.Models.Extend;
@@ -252,6 +253,11 @@ namespace eVideo.Server.Models
         /// <returns>是否已保存</returns>
         public bool Edit()
         {
+            if (GlobalData.IsLockOnlyPlayAndTips())
+            {
+                return false;
+            }
+
             var window = new eVideo.Window.VideoAddOrEditWindow(EditMode.Edit, CloneVideo(), VideoType)
             {
                 Owner = Application.Current?.MainWindow

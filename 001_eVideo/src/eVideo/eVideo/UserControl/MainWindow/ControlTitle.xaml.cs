@@ -40,6 +40,8 @@ namespace eVideo.UserControl.MainWindow
         }
         private void OpenBtnContextMenu_Click(object sender, RoutedEventArgs e)
         {
+            // 从代码打开的菜单没有放置目标，也就取不到按钮的 DataContext
+            (sender as System.Windows.Controls.Button).ContextMenu.PlacementTarget = sender as System.Windows.Controls.Button;
             (sender as System.Windows.Controls.Button).ContextMenu.IsOpen = true;
         }
 
