@@ -327,7 +327,7 @@ public class BookManageViewModel : ObservableRecipient
         videoAddOrEditWindow.ShowDialog();
         if (videoAddOrEditWindow.VM.EditMode == EditMode.Save)
         {
-            video = videoAddOrEditWindow.VM.CurrentBook;
+            UpdateUI(videoAddOrEditWindow.VM.CurrentBook);
         }
     })).Value;
 

@@ -56,7 +56,7 @@ namespace eVideo.Window.ViewModel
                         {
                             if (CancellationToken.IsCancellationRequested)
                                 break;
-                            Books.Remove(Books.First(i => i.ID == item.ID));
+                            Application.Current.Dispatcher.Invoke(() => Books.Remove(Books.First(i => i.ID == item.ID)));
                             BookDb.Delete(item);
                             Book.UpdateUI(item,true);
                         }

@@ -77,6 +77,13 @@ public class WebVideoAddOrEditViewModel : ObservableRecipient
             CurrentWebVideo.Episodes.Remove(episode);
         }
 
+        //只填了标题或网址的行：像批量添加那样补上“第N集”的标题和空网址
+        for (int i = 0; i < CurrentWebVideo.Episodes.Count; i++)
+        {
+            if (string.IsNullOrWhiteSpace(CurrentWebVideo.Episodes[i].Title)) CurrentWebVideo.Episodes[i].Title = $"第{i + 1}集";
+            CurrentWebVideo.Episodes[i].Url ??= "";
+        }
+
         if (EditMode == EditMode.Add)
         {
             var title = CurrentWebVideo.Title;
