@@ -64,6 +64,7 @@ public partial class PageTvShowDetailsInfo : SimplePanel, ITabPage
             case TvShowEpisodeViewMode.List:
                 UIEpisodeControl.Content = new EpisodeDataGrid();
                 break;
+            case TvShowEpisodeViewMode.Cover:
             case TvShowEpisodeViewMode.Easy:
             case TvShowEpisodeViewMode.Detail:
                 VirtualizingItemsControl virtualizingItemsControl = new VirtualizingItemsControl();

@@ -1122,7 +1122,7 @@ namespace eVideo.Pages.ViewModel
                 int to = Math.Max(int.Parse(match.Groups[1].Value), int.Parse(match.Groups[2].Value));
                 return i => SqlFunc.ToInt32(i.Year) >= from && SqlFunc.ToInt32(i.Year) <= to;
             });
-            var rating = CurrentSelectRating;
+            var rating = CurrentSelectRating * 2; //星级 1–5，评分 0–10
             where.AndIF(rating > 0, i => i.Rating >= rating);
             where.AndIF(CurrentVideoIsOnlyLove, i => i.IsLove == true);
             where.AndIF(CurrentVideoIsOnlyNoSeen, i => i.IsSeen != true);
