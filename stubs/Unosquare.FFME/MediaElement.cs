@@ -39,7 +39,7 @@ namespace Unosquare.FFME
             };
             positionTimer = new DispatcherTimer(DispatcherPriority.Background, player.Dispatcher)
             {
-                Interval = TimeSpan.FromMilliseconds(250)
+                Interval = TimeSpan.FromMilliseconds(30)
             };
             positionTimer.Tick += (s, e) => OnPropertyChanged(nameof(Position));
         }

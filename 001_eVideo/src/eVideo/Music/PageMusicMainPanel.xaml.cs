@@ -55,7 +55,7 @@ namespace eVideo.Pages
             GlobalData.GetMianWindow().UIControlMusicPlayer.Content = GlobalData.GetMianWindow().MusicPlayer = new UserControl.MusicPlayer.ControlMusicPlayer();
 
             //加载音乐库配置 
-            GlobalData.MusicConfig = MusicCenter.ReadMusicConfig();
+            GlobalData.MusicConfig ??= MusicCenter.ReadMusicConfig();
             //设置播放模式
             ViewModelLocator.Instance.PageMusicPlayer.SetAutoPlayerMode(GlobalData.MusicConfig.MusicListAutoPlayerMode);
             //设置音量

@@ -212,6 +212,8 @@ namespace eVideo.Window
 
         private void UICoustomLyricStyleBtn_Click(object sender, RoutedEventArgs e)
         {
+            //音乐页还没打开过时音乐配置尚未读取
+            GlobalData.MusicConfig ??= MediaCenter.MusicCenter.ReadMusicConfig();
             System.Windows.Window window = new LyricSettingWindow();
             window.Owner = this;
             window.ShowDialog();
