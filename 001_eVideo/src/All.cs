@@ -151,6 +151,7 @@ namespace App.Views
 			if (viewModel.CurrentChannel.IsNewChannel || StringHelper.nd(viewModel.ChannelHistoryName))
 			{
 				channelDialog.Visibility = Visibility.Collapsed;
+				return;
 			}
 
 			MessageBoxResult messageBoxResult = HandyControl.Controls.MessageBox.Ask(ResourceStrings.pj(-1785818588) + viewModel.ChannelHistoryName + ResourceStrings.pj(-1785818175));
