@@ -102,23 +102,26 @@ namespace eVideo.Data
         /// <param name="param">导航参数（详情页为ID等）</param>
         public void NavigatePage(PageCode code, object param = null)
         {
-            ITabPage page = code switch
+            OnUI(() =>
             {
-                PageCode.Home => HomePage,
-                PageCode.VideoLib => VideoMainVideoPanelPage,
-                PageCode.WebVideoLib => WebVideoMainPanelPage,
-                PageCode.SeriesLib => SeriesMainPanelPage,
-                PageCode.SeriesDetails => SeriesDetailsInfoPage,
-                PageCode.PersonLib => PersonMainPanelPage,
-                PageCode.PersonDetails => PersonDetailsInfoPage,
-                PageCode.MusicLib => MusicMainPanelPage,
-                PageCode.MusicAlbumLib => MusicAlbumMainPanelPage,
-                PageCode.BookLib => BookMainPanelPage,
-                PageCode.PhotoLib => PagePhotoMainPanel,
-                PageCode.PhotoAlbumLib => PhotoAlbumMainPanelPage,
-                _ => HomePage
-            };
-            NavigatePage(page, param);
+                ITabPage page = code switch
+                {
+                    PageCode.Home => HomePage,
+                    PageCode.VideoLib => VideoMainVideoPanelPage,
+                    PageCode.WebVideoLib => WebVideoMainPanelPage,
+                    PageCode.SeriesLib => SeriesMainPanelPage,
+                    PageCode.SeriesDetails => SeriesDetailsInfoPage,
+                    PageCode.PersonLib => PersonMainPanelPage,
+                    PageCode.PersonDetails => PersonDetailsInfoPage,
+                    PageCode.MusicLib => MusicMainPanelPage,
+                    PageCode.MusicAlbumLib => MusicAlbumMainPanelPage,
+                    PageCode.BookLib => BookMainPanelPage,
+                    PageCode.PhotoLib => PagePhotoMainPanel,
+                    PageCode.PhotoAlbumLib => PhotoAlbumMainPanelPage,
+                    _ => HomePage
+                };
+                NavigatePage(page, param);
+            });
         }
 
         /// <summary>
