@@ -63,6 +63,12 @@ public class FilesScanTests
         Directory.SetLastWriteTime(Path.Combine(root, "Other"), DateTime.Now.AddHours(-1));
         Assert.Equal([other], Scan(MediaType.Movie, ScanMode.File, root, out changed));
         Assert.Equal([Path.Combine(root, "Other")], changed);
+
+        // 处理某个文件时出错（如入库失败）：该目录的任务也算结束，扫描不会一直等下去
+        var failing = ProgramData.NewFolder();
+        Make(failing, "Bad/bad.mp4");
+        using var client = new ScanClient(new ScanClientOption(MediaType.Movie, ScanMode.File, _ => throw new IOException("入库失败"), GlobalConstValue.VideoExtend, new CancellationTokenSource()));
+        Assert.True(Task.Run(() => client.Star([failing])).Wait(TimeSpan.FromSeconds(30)));
     }
 
     [Fact]

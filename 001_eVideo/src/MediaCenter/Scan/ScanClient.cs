@@ -153,11 +153,11 @@ namespace eVideo.MediaCenter
                 switch (ScanClientOption.ScanMode)
                 {
                     case ScanMode.File:
-                        Task.Run(() => BeginScanFile(path));
+                        Task.Run(() => { try { BeginScanFile(path); } catch { lock (_locker_CurrentTaskCount) CurrentTaskCount--; } });
                         break;
 
                     case ScanMode.Folder:
-                        Task.Run(() => BeginScanFolder(path));
+                        Task.Run(() => { try { BeginScanFolder(path); } catch { lock (_locker_CurrentTaskCount) CurrentTaskCount--; } });
                         break;
                 }
             }
