@@ -165,7 +165,7 @@ public class WebVideoManageViewModel:ObservableRecipient
             WebVideoDb.ORM.Updateable(list)
                 .UpdateColumnsIF(attribute==VideoAttribute.IsLove,it=>new {it.IsLove})
                 .UpdateColumnsIF(attribute==VideoAttribute.IsPrivate,it=> new { it.IsPrivate })
-                .ExecuteCommandAsync().ConfigureAwait(false);
+                .ExecuteCommand();
 
             MessageBox.Success("已将选中的数据更新成功！", "更新成功！");
         }, View);
