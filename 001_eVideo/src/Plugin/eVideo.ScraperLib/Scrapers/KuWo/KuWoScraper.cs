@@ -29,7 +29,7 @@ namespace ScraperLib.Scrapers.KuWo
         }
         private Model.SearchObj Search(string keyt, int page = 1, int limit = 30)
         {
-            string url = $"{APIADDRESS}{APISEARCH}key={keyt}&pn={page}&rn={limit}&httpsStatus=1";
+            string url = $"{APIADDRESS}{APISEARCH}key={Uri.EscapeDataString(keyt)}&pn={page}&rn={limit}&httpsStatus=1";
             return GetHttpClient(true).GetJson<Model.SearchObj>(url) ?? throw new System.Exception("获取数据失败");
         }
         Music GetLyric(Music music)
