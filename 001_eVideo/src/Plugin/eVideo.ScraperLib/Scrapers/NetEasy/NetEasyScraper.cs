@@ -75,7 +75,7 @@ namespace ScraperLib.Scrapers.NetEasy
         #region 请求函数
         Searchobject Search(string keyt, int type)
         {
-            string url = $"{APIADDRESS}{APISEARCH}s={keyt}&type={type}";
+            string url = $"{APIADDRESS}{APISEARCH}s={Uri.EscapeDataString(keyt ?? "")}&type={type}";
             return GetHttpClient(true).GetJson<Searchobject>(url) ?? throw new Exception("获取数据失败");
         }
         #endregion
@@ -160,7 +160,7 @@ namespace ScraperLib.Scrapers.NetEasy
         #region 图书抓取
         public override List<Book> SearchBook(string keyt)
         {
-            string url = "https://yuedu.163.com/search.do?key=" + keyt + "&docType=HTML";
+            string url = "https://yuedu.163.com/search.do?key=" + Uri.EscapeDataString(keyt ?? "") + "&docType=HTML";
             var obj = GetHttpClient(true).GetJson(url);
             if (!obj.ContainsKey("html"))
             {
