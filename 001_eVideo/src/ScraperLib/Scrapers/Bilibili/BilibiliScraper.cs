@@ -100,7 +100,7 @@ namespace ScraperLib.Scrapers.Bilibili
             var reqBody = new FormUrlEncodedContent(new List<KeyValuePair<string, string>>()
             {
                 new KeyValuePair<string, string>("key_word", keyt),
-                new KeyValuePair<string, string>("page_num", "2"),
+                new KeyValuePair<string, string>("page_num", "1"),
                 new KeyValuePair<string, string>("page_size", "9")
             });
             var response = GetHttpClient(true).PostAsync(url, reqBody).Result.Content.ReadAsStringAsync().Result;
