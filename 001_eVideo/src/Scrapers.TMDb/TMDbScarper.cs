@@ -144,6 +144,7 @@ namespace ScraperLib.Scrapers.TMDb
 
         public override Model.General.Object.Movie GetMovie(Model.General.Object.Movie searchMovie)
         {
+            GetTMDBCofnig();
             var tmdbMovie = TMDbClient.GetMovieAsync(searchMovie.Id,
                 TMDbLib.Objects.Movies.MovieMethods.Credits | TMDbLib.Objects.Movies.MovieMethods.Images | TMDbLib.Objects.Movies.MovieMethods.Releases,
                 CancellationToken).Result;
@@ -153,6 +154,7 @@ namespace ScraperLib.Scrapers.TMDb
 
         public override TvShow GetTvShow(TvShow searchTvShow)
         {
+            GetTMDBCofnig();
             var tmdbTvShow = TMDbClient.GetTvShowAsync(searchTvShow.Id,
                 TMDbLib.Objects.TvShows.TvShowMethods.Credits | TMDbLib.Objects.TvShows.TvShowMethods.Images | TMDbLib.Objects.TvShows.TvShowMethods.ExternalIds | TMDbLib.Objects.TvShows.TvShowMethods.ContentRatings,
                 null, default, CancellationToken).Result;
@@ -161,12 +163,14 @@ namespace ScraperLib.Scrapers.TMDb
         }
         public override Person GetPerson(Person searchPerson)
         {
+            GetTMDBCofnig();
             return ConvertTMDBPerson(TMDbClient.GetPersonAsync(searchPerson.Id,
                 default, CancellationToken).Result);
         }
 
         public override Series GetSeries(Series searchSeries)
         {
+            GetTMDBCofnig();
             return ConvertTMDBSeries(TMDbClient.GetCollectionAsync(searchSeries.Id, default, CancellationToken).Result);
         }
 
