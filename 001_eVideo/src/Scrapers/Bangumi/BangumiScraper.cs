@@ -25,7 +25,7 @@ namespace ScraperLib.Scrapers.Bangumi
         {
             List<TvShow> tvShows = new();
             var searchObj = GetSearch(keyt, Type.Anime);
-            foreach (var item in searchObj.list)
+            foreach (var item in searchObj?.list ?? Array.Empty<List>())
             {
                 tvShows.Add(new TvShow() { Title = item.name_cn, OhterTitle = item.name, Id = item.id, PosterUrl = item.images?.large ?? "", Intro = item.summary });
             }
@@ -34,7 +34,7 @@ namespace ScraperLib.Scrapers.Bangumi
 
         private SearchObj GetSearch(string keyt, Type type)
         {
-            var url = $"{API}/search/subject/{keyt}?type={(int)type}";
+            var url = $"{API}/search/subject/{Uri.EscapeDataString(keyt)}?type={(int)type}";
             var results = GetHttpClient(true).GetString(url);
             var json = EncodingConvert.Unicode2String(results).Replace("\\/", "/");
             return JsonConvert.DeserializeObject<SearchObj>(json)!;
