@@ -295,7 +295,8 @@ namespace eVideo.Tools.Helper.IO
                         if (!System.IO.Directory.Exists(destFile))
                             System.IO.Directory.CreateDirectory(destFile);
 
-                        CopyDirectory(file, folderPath);
+                        if (!CopyDirectory(file, folderPath))
+                            return false;
                     }
                     // -----Copy Files
                     else
