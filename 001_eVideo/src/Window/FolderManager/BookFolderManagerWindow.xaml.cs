@@ -89,8 +89,9 @@ public partial class BookFolderManagerWindow
                 BookDb.ORM.BeginTran();
                 foreach (var path in folderList)
                 {
+                    var prefix = path.TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
                     var videoList = BookDb.GetQueryable()
-                        .Where(i=>i.Path.StartsWith(path))
+                        .Where(i=>i.Path.StartsWith(prefix))
                         .Select(i => new Book { ID = i.ID });
                     BookDb.ForEach(videoList,
                         item =>
