@@ -124,7 +124,8 @@ public partial class VideoFolderManagerWindow : HandyControl.Controls.Window
 
                 foreach (var path in folderList)
                 {
-                    MainDb.GetQueryable().Where(i => i.Path.StartsWith(path)).Select(i => new Video() { ID = i.ID, VideoType = i.VideoType })
+                    var prefix = path.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()) ? path : path + System.IO.Path.DirectorySeparatorChar;
+                    MainDb.GetQueryable().Where(i => i.Path == path || i.Path.StartsWith(prefix)).Select(i => new Video() { ID = i.ID, VideoType = i.VideoType })
                         .ForEach((item) =>
                         {
                             try
