@@ -279,6 +279,7 @@ public class MusicFileTagEditViewModel : ObservableRecipient
         new RelayCommand(() =>
             {
                 CurrentTagFile.AdditionalFields.Remove("LYRICS");
+                CurrentLyric = string.Empty;
                 OnPropertyChanged(nameof(CurrentTagFile));
             }
         )
