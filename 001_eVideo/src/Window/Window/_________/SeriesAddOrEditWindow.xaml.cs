@@ -107,6 +107,8 @@ namespace App.Views
                     if (sourthImage != afterImage)
                     {
                         ImageFileManager.FileMove(sourthImage, afterImage, true);
+                        viewModel.CurrentSeries.Image = afterImage;
+                        AppContext.GetDatabase().SugarClient.Updateable(viewModel.CurrentSeries).ExecuteCommand();
                     }
                 }
                 catch (Exception)
@@ -204,7 +206,7 @@ namespace App.Views
                 return;
             }
 
-            if (StringHelper.IsNullOrWhiteSpac(viewModel.CurrentSeries.Include) || viewModel.CurrentSeries.Include.Trim() == "CD1")
+            if (StringHelper.IsNullOrWhiteSpac(viewModel.CurrentSeries.Include) || !viewModel.CurrentSeries.Include.Trim().StartsWith("CD1"))
             {
                 HandyControl.Controls.MessageBox.Info("系列包含CD标题，不能为空,且标题需要CD1起始！");
                 return;
