@@ -254,12 +254,13 @@ public class PagePhotoMainPanelViewModel : ObservableRecipient
         {
             var Photo = PhotoDb.GetQueryable();
 
-            this.SQLWhereExpression.AndIF(CurrentPhotoAlbum != null,i=> i.Album.ToString().Contains(CurrentPhotoAlbum.Guid));
-            this.SQLWhereExpression.AndIF(CurrentFolder != null, i => i.Path.Contains(CurrentFolder.FolderPath));
-            this.SQLWhereExpression.AndIF(CurrentClassCase == "我的最爱", i => i.IsLove == true);
+            var where = new Expressionable<Photo>().And(this.SQLWhereExpression.ToExpression());
+            where.AndIF(CurrentPhotoAlbum != null,i=> i.Album.ToString().Contains(CurrentPhotoAlbum.Guid));
+            where.AndIF(CurrentFolder != null, i => i.Path.Contains(CurrentFolder.FolderPath));
+            where.AndIF(CurrentClassCase == "我的最爱", i => i.IsLove == true);
 
             var q = Photo.Where(
-                this.SQLWhereExpression.AndIF(GlobalData.IsPrivateLock ,i=>i.IsPrivate !=true).ToExpression())
+                where.AndIF(GlobalData.IsPrivateLock ,i=>i.IsPrivate !=true).ToExpression())
                 .OrderBy(GlobalData.OrderByConfig.OrderConfigPhoto.GetOrderByString());
             return q;
         },
