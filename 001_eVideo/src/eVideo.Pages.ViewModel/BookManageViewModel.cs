@@ -241,7 +241,7 @@ public class BookManageViewModel : ObservableRecipient
             BookDb.ORM.Updateable<Book>(list).UpdateColumnsIF(attribute == VideoAttribute.IsLove,
                     it => new { IsLove = it.IsLove })
                 .UpdateColumnsIF(attribute == VideoAttribute.IsPrivate, it => new { IsPrivate = it.IsPrivate })
-                .ExecuteCommandAsync().ConfigureAwait(false);
+                .ExecuteCommand();
             MessageBox.Success("已将选中的数据更新成功！", "更新成功！");
         }, View);
     }
