@@ -333,9 +333,10 @@ namespace eVideo.Window
                 if (folders != null && folders.Count > 0)
                 {
                     var invalidList = new List<Photo>();
+                    var folderPaths = folders.Select(i => i.FolderPath).ToList();
                     PhotoDb.TranInvoke(() =>
                     {
-                        PhotoDb.ForEach(item =>
+                        PhotoDb.ForEach(PhotoDb.GetQueryable().Where(i => folderPaths.Contains(i.Folder)), item =>
                         {
                             control.SetTitle("正在检查：" + item.Title);
                             if (cancel.IsCancellationRequested)
