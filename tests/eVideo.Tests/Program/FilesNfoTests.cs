@@ -41,6 +41,12 @@ public class FilesNfoTests
         Assert.Equal(["吴京", "屈楚萧"], nfo.Actors);
         Assert.Equal((160, 120), (nfo.FileInfo.VideoWidth, nfo.FileInfo.VideoHeight));
 
+        // 不覆盖时已有的海报留着，其后的背景图照样导出
+        File.WriteAllBytes(AppPathInfo.GetVideoItemImagePathByID(VideoGetImagePathMode.Background, video.ID), poster);
+        Assert.True(VideoNfoCenter.ExportNfoWithImages(video, false, false, true, false, true, false, false, false, false));
+        Assert.Equal(poster, File.ReadAllBytes(Path.Combine(folder, "thumb.jpg")));
+        File.Delete(Path.Combine(folder, "thumb.jpg"));
+
         // 影片文件已不在：不导出
         File.Delete(path);
         File.Delete(Path.Combine(folder, "movie.nfo"));

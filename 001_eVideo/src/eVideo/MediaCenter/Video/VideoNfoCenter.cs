@@ -109,7 +109,7 @@ namespace eVideo.MediaCenter {
                             video.IMDB = nfo.ImdbId;
                             video.TMDB = nfo.TmdbId;
                             video.DouBan = nfo.DouBanId;
-                            video.ABCDE = nfo.Mpaa;
+                            video.ABCDE = ConvertHelper.ConvertVideoGradeToABCDE(nfo.Mpaa);
                             //如果信息组个存在，设置信息组的简介为当前视频简介
                             ScraperWindow.TranslateGenres(video.Genres);
                             ScraperWindow.TranslateLanguages(video.Languages);
@@ -208,7 +208,7 @@ namespace eVideo.MediaCenter {
                     if (File.Exists(imagePath)) {
                         string posterName = isPosterUseTitleName ? titleName + "-poster.jpg" : "poster.jpg";
                         string posterPath = Path.Combine(folderPath, posterName);
-                        File.Copy(imagePath, posterPath, isOverwrite);
+                        if (isOverwrite || !File.Exists(posterPath)) File.Copy(imagePath, posterPath, isOverwrite);
                     }
                 }
                 //*背景
@@ -217,7 +217,7 @@ namespace eVideo.MediaCenter {
                     if (File.Exists(imagePath)) {
                         string posterName = isThumbUseTitleName ? titleName + "-thumb.jpg" : "thumb.jpg";
                         string posterPath = Path.Combine(folderPath, posterName);
-                        File.Copy(imagePath, posterPath, isOverwrite);
+                        if (isOverwrite || !File.Exists(posterPath)) File.Copy(imagePath, posterPath, isOverwrite);
                     }
                 }
                 //*Logo
@@ -226,7 +226,7 @@ namespace eVideo.MediaCenter {
                     if (File.Exists(imagePath)) {
                         string posterName = isLogoUseTitleName ? titleName + "-logo.png" : "logo.png";
                         string posterPath = Path.Combine(folderPath, posterName);
-                        File.Copy(imagePath, posterPath, isOverwrite);
+                        if (isOverwrite || !File.Exists(posterPath)) File.Copy(imagePath, posterPath, isOverwrite);
                     }
                 }
             } catch {
