@@ -378,12 +378,21 @@ public class PageMusicPlayerViewModel : ObservableRecipient
                         Task.Delay(100).GetAwaiter().GetResult();
                         MediaElement.Play().GetAwaiter().GetResult();
                         CurrentLyricString = newmusic.Title;
+                        OpenFailCount = 0;
                     }
                     catch (Exception ex)
                     {
                         Console.WriteLine(ex);
                         GlobalData.ShowMainWindowGrowlMessage(ex.Message, MessageboxImageType.Error);
-                        NextCommand.Execute(null);
+                        OpenFailCount++;
+                        if (OpenFailCount < GlobalData.MusicConfig.PlayList.Count)
+                        {
+                            NextCommand.Execute(null);
+                        }
+                        else
+                        {
+                            OpenFailCount = 0;
+                        }
                     }
                 }
             }
@@ -397,6 +406,10 @@ public class PageMusicPlayerViewModel : ObservableRecipient
     /// 是否已经初始化事件
     /// </summary>
     private bool IsInitMediaEvent = false;
+    /// <summary>
+    /// 连续打开失败的次数
+    /// </summary>
+    private int OpenFailCount = 0;
     /// <summary>
     /// 播放开始的时候初始动画
     /// </summary>
