@@ -31,6 +31,8 @@ public class LibraryQueryTests
         query.WhereObj.Year = "2010-2000";
         query.WhereVideoNumber = "9-8";
         Assert.Equal(a.ID, Assert.Single(query.GetSugarQueryable().ToList()).ID);
+        query.WhereVideoNumber = "8-9.5"; // 上限带小数
+        Assert.Equal(2, query.GetSugarQueryable().Count());
         query.ReSetWhere();
         Assert.True(query.GetSugarQueryable().Count() >= 3);
     }

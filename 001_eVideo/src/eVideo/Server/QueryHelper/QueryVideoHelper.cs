@@ -160,7 +160,7 @@ namespace eVideo.Server.QueryHelper
             {
                 var tem = WhereVideoNumber.Trim();
 
-                Match match = Regex.Match(tem, @"(\d{1}\.*\d{0,1})-(\d{1,2}[\.\d]{0,1})");
+                Match match = Regex.Match(tem, @"(\d{1}\.*\d{0,1})-(\d{1,2}\.?\d{0,1})");
 
                 if (match.Success)
                 {
