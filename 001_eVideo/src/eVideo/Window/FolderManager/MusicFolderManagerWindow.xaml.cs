@@ -319,6 +319,10 @@ namespace eVideo.Window
                     List<Music> invalidList = new List<Music>();
                     MusicDb.ForEach((music) =>
                     {
+                        if (!folders.Any(f => music.Path.StartsWith(f.FolderPath.TrimEnd('\\', '/') + Path.DirectorySeparatorChar)))
+                        {
+                            return;
+                        }
                         control.SetTitle("正在检查：" + music.Title);
                         if (cancel.IsCancellationRequested)
                         {
