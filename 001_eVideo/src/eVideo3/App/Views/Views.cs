@@ -96,7 +96,7 @@ namespace App.Views
 					if (flag2)
 					{
 						string videoFilePath = line.Replace(ResourceStrings.Get(-1785812084), string.Empty).Trim();
-						bool flag3 = !this.viewModel.CurrentSeason.VideoFileCollection.Any((string m) => m == videoFilePath);
+						bool flag3 = this.viewModel.CurrentSeason != null && !this.viewModel.CurrentSeason.VideoFileCollection.Any((string m) => m == videoFilePath);
 						if (flag3)
 						{
 							this.viewModel.CurrentSeason.VideoFileCollection.Add(videoFilePath);
@@ -158,7 +158,7 @@ namespace App.Views
 			{
 				for (int i = 1; i <= this.RangeEndBox.Value; i++)
 				{
-					this.viewModel.CurrentSeason.VideoFileCollection.Add(this.PrefixBox.Text + i.ToString(ResourceStrings.Get(-1785812254) + this.DigitsBox.Value.ToString()) + this.SuffixBox.Text);
+					this.viewModel.CurrentSeason?.VideoFileCollection.Add(this.PrefixBox.Text + i.ToString(ResourceStrings.Get(-1785812254) + this.DigitsBox.Value.ToString()) + this.SuffixBox.Text);
 				}
 			}
 		}
