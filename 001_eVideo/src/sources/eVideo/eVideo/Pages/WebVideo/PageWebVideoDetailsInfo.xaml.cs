@@ -80,7 +80,7 @@ namespace eVideo.Pages
         public WebVideo CurrentVideo
         {
             get { return _CurrentVideo; }
-            set { _CurrentVideo = value; OnPropertyChanged(nameof(CurrentVideo)); }
+            set { _CurrentVideo = value; searchKey = ""; OnPropertyChanged(nameof(CurrentVideo)); }
         }
 
         public PageWebVideoDetailsInfoViewModel(PageWebVideoDetailsInfo page)
