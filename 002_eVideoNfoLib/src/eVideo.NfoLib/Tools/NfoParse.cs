@@ -72,12 +72,12 @@ public class NfoParse
                     item.Premiered = node.InnerHtml;
                     break;
                 case "ratings":
-                    item.Rating = double.TryParse(node.SelectSingleNode(".//value")?.InnerHtml, out var rv) && rv > 0
+                    item.Rating = double.TryParse(node.SelectSingleNode(".//value")?.InnerHtml, NumberStyles.Float, CultureInfo.InvariantCulture, out var rv) && rv > 0
                     ? rv
                     : item.Rating;
                     break;
                 case "rating":
-                    item.Rating = double.TryParse(node.InnerHtml, out var r) && r > 0
+                    item.Rating = double.TryParse(node.InnerHtml, NumberStyles.Float, CultureInfo.InvariantCulture, out var r) && r > 0
                     ? r
                     : item.Rating;
                     break;
