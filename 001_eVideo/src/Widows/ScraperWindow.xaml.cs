@@ -383,7 +383,7 @@ public partial class ScraperWindow : HandyControl.Controls.Window
         baseVideo.Text = movie.Intro;
         baseVideo.TagLine = movie.IntroShort;
         baseVideo.Rating = Tools.Helper.ConvertHelper.ConvertToDouble(movie.Rating);
-        baseVideo.ABCDE = movie.Grade;
+        baseVideo.ABCDE = Tools.Helper.ConvertHelper.ConvertVideoGradeToABCDE(movie.Grade);
         baseVideo.Timer = movie.Duration;
         baseVideo.Actors = Tools.Helper.ConvertHelper.StringSplitMultiCollection(movie.Actors);
         baseVideo.Directors = Tools.Helper.ConvertHelper.StringSplitMultiCollection(movie.Directors);
