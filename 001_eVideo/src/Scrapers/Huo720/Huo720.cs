@@ -17,7 +17,7 @@ namespace ScraperLib.Scrapers.Huo720
 
         public override List<TvShow> SearchTvShow(string keyt)
         {
-            var document = GetHttpClient(true).GetHtmlDocument(searchUrl + keyt);
+            var document = GetHttpClient(true).GetHtmlDocument(searchUrl + Uri.EscapeDataString(keyt));
             if (document == null)
             {
                 throw new Exception("加载文档失败");

@@ -129,7 +129,7 @@ namespace ScraperLib.Scrapers.So360
 
         private string GetSearchHttpString(string keyt)
         {
-            return EncodingConvert.Unicode2String(GetHttpClient(true).GetString("https://api.so.360kan.com/index?kw=" + keyt)!).Replace("\\/", "/");
+            return EncodingConvert.Unicode2String(GetHttpClient(true).GetString("https://api.so.360kan.com/index?kw=" + Uri.EscapeDataString(keyt))!).Replace("\\/", "/");
         }
     }
 }

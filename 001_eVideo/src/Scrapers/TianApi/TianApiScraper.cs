@@ -31,7 +31,7 @@ namespace ScraperLib.Scrapers.TianApi
             List<Person> people = [];
             try
             {
-                var obj = GetHttpClient(true).GetJson<starinfoObject>($"{SearchPersonUrl}?key={Configuration.TianApi_ApiKey}&name={keyt}")!;
+                var obj = GetHttpClient(true).GetJson<starinfoObject>($"{SearchPersonUrl}?key={Configuration.TianApi_ApiKey}&name={Uri.EscapeDataString(keyt)}")!;
                 if (obj.code == 200)
                 {
                     foreach (var item in obj.newslist)

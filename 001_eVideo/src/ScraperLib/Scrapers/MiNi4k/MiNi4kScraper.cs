@@ -18,7 +18,7 @@ namespace ScraperLib.Scrapers.MiNi4k
 
         private List<TvShow> _SearchVideo(string keyt)
         {
-            HtmlNodeCollection? li = GetHttpClient(true).GetHtmlDocument(UrlSearch + keyt).DocumentNode?.SelectSingleNode("//*[@class='ui divided unstackable items']")?.SelectNodes(".//li[@class='item']");
+            HtmlNodeCollection? li = GetHttpClient(true).GetHtmlDocument(UrlSearch + Uri.EscapeDataString(keyt)).DocumentNode?.SelectSingleNode("//*[@class='ui divided unstackable items']")?.SelectNodes(".//li[@class='item']");
             if (li == null)
             {
                 throw new Exception("未找到相关数据");
@@ -56,7 +56,7 @@ namespace ScraperLib.Scrapers.MiNi4k
 
         private List<Person> _SearchPerson(string keyt)
         {
-            HtmlNodeCollection? li = GetHttpClient(true).GetHtmlDocument(UrlSearch + keyt).DocumentNode?.SelectSingleNode("//*[@class='ui divided unstackable items']")?.SelectNodes(".//li[@class='item']");
+            HtmlNodeCollection? li = GetHttpClient(true).GetHtmlDocument(UrlSearch + Uri.EscapeDataString(keyt)).DocumentNode?.SelectSingleNode("//*[@class='ui divided unstackable items']")?.SelectNodes(".//li[@class='item']");
             if (li == null)
             {
                 throw new Exception("未找到相关数据");

@@ -36,7 +36,7 @@ namespace ScraperLib.Scrapers.Shooter
                 throw new ArgumentException("关键词不能为空。");
             }
 
-            string url = "https://www.shooter.cn/api/subapi.php?pathinfo=" + keyt + "&format=json&lang=Chn";
+            string url = "https://www.shooter.cn/api/subapi.php?pathinfo=" + Uri.EscapeDataString(keyt) + "&format=json&lang=Chn";
 
             try
             {

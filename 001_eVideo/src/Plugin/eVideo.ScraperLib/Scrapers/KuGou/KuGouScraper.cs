@@ -25,12 +25,12 @@ namespace ScraperLib.Scrapers.KuGou
         #region 请求方法
         private SearchV3Obj SearchV3(string keyt, int index = 1, int limit = 20)
         {
-            string url = $"{APISEARCHV3}keyword={keyt}&page={index}&pagesize={limit}";
+            string url = $"{APISEARCHV3}keyword={Uri.EscapeDataString(keyt)}&page={index}&pagesize={limit}";
             return GetHttpClient(true).GetJson<SearchV3Obj>(url);
         }
         private Music SearchLyric(Music music)
         {
-            string url = $"{APISEARCHLYRIC}ver=1&man=yes&client=pc&keyword={music.Title}&duration={music.Duration}&hash={music.Hash}";
+            string url = $"{APISEARCHLYRIC}ver=1&man=yes&client=pc&keyword={Uri.EscapeDataString(music.Title ?? "")}&duration={music.Duration}&hash={music.Hash}";
             var obj = GetHttpClient(true).GetJson<SearchLyricObj>(url);
             music.Accesskey = obj?.candidates?.FirstOrDefault()?.accesskey ?? "";
             music.LyricId = obj?.candidates?.FirstOrDefault()?.id ?? "";

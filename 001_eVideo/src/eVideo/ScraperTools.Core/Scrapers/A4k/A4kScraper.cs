@@ -30,7 +30,7 @@ namespace ScraperLib.Scrapers.A4k
             {
                 throw new ArgumentNullException("关键词不能为空");
             }
-            string url = $"{APIADDRESS}{SEARCH}{keyt.Trim()}";
+            string url = $"{APIADDRESS}{SEARCH}{Uri.EscapeDataString(keyt.Trim())}";
             var html = GetHttpClient(true).GetHtmlDocument(url);
             if (html == null)
             {

@@ -38,7 +38,7 @@ namespace ScraperLib.Scrapers.Assrt
                 throw new ArgumentException("关键词不得少于2个字符");
             }
             ValidateToken();
-            var url = $"{APIADDRESS}{APISEARCH}token={Configuration.Assrt_ApiKey}&q={keyt}&pos={pageIndex}&cnt={limit}";
+            var url = $"{APIADDRESS}{APISEARCH}token={Configuration.Assrt_ApiKey}&q={Uri.EscapeDataString(keyt)}&pos={pageIndex}&cnt={limit}";
             return GetHttpClient(true).GetJson<Model.SearchObject>(url) ?? throw new Exception("未找到相关数据");
         }
 

@@ -47,7 +47,7 @@ namespace ScraperLib.Scrapers.QQ
         /// <exception cref="ArgumentException"></exception>
         private Model.SearchObj Search(string keyt, int page = 1, int limit = 20)
         {
-            string url = QQSearchMusicUrl + keyt;
+            string url = QQSearchMusicUrl + Uri.EscapeDataString(keyt);
             return GetHttpClient(true).GetJson<Model.SearchObj>(url);
         }
 
@@ -99,7 +99,7 @@ namespace ScraperLib.Scrapers.QQ
 
         public override List<Book> SearchBook(string keyt)
         {
-            var url = $"https://book.qq.com/api/booksearch/query?keyWord={keyt}&pageNo=1&pageSize=20";
+            var url = $"https://book.qq.com/api/booksearch/query?keyWord={Uri.EscapeDataString(keyt)}&pageNo=1&pageSize=20";
             var array = GetHttpClient(true).GetJson(url).Value<JContainer>("data")
                 .Value<JContainer>("bookList").Values<JContainer>();
             var list = new List<Book>();
@@ -127,7 +127,7 @@ namespace ScraperLib.Scrapers.QQ
 
         public override List<Comic> SearchComic(string keyt)
         {
-            string url = $"https://ac.qq.com/Comic/searchList?search={keyt}";
+            string url = $"https://ac.qq.com/Comic/searchList?search={Uri.EscapeDataString(keyt)}";
             var array = GetHttpClient(true).GetHtmlDocument(url)?.DocumentNode?
                 .SelectNodes("//ul[@class='mod_book_list mod_all_works_list mod_of']/li");
             ValidateExcetion.ValidateNull(array, "未找到相关数据");
