@@ -26,7 +26,6 @@ public interface IUpdateable<T>
     IUpdateable<T> Where(Expression<Func<T, bool>> expression);
     IUpdateable<T> Where(string whereSql, object parameters = null);
     int ExecuteCommand();
-    Task<int> ExecuteCommandAsync();
 }
 
 public interface IInsertable<T>
@@ -161,8 +160,6 @@ internal sealed class SugarUpdateable<T>(SqlSugarClient client, List<T> entities
         _sql.Add(whereSql, parameters);
         return this;
     }
-
-    public Task<int> ExecuteCommandAsync() => Task.Run(ExecuteCommand);
 
     public int ExecuteCommand() => Client.Database.Batch(() =>
     {
