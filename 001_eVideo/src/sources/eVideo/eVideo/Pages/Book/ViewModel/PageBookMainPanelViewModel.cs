@@ -127,7 +127,7 @@ namespace eVideo.Pages.ViewModel
             PageJumpHelper = new(() =>
             {
                 return BookDb.GetQueryable()
-                .Where(SQLWhereExpression.AndIF(GlobalData.IsPrivateLock, i => i.IsPrivate != true)
+                .Where(new Expressionable<Book>().And(SQLWhereExpression.ToExpression()).AndIF(GlobalData.IsPrivateLock, i => i.IsPrivate != true)
              .ToExpression())
                 .OrderBy(GlobalData.OrderByConfig.OrderConfigBook.GetOrderByString());
             }
