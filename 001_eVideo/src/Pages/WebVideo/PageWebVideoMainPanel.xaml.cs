@@ -11,7 +11,7 @@ using WpfToolkit.Controls;
 namespace eVideo.Pages;
 
 /// <summary>
-/// Interaction logic for PageWebVideoMainPnael.xaml
+/// Interaction logic for PageWebVideoMainPanel.xaml
 /// </summary>
 public partial class PageWebVideoMainPanel : HandyControl.Controls.SimplePanel, ITabPage
 {
