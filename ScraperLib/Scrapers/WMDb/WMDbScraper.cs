@@ -26,7 +26,7 @@ namespace ScraperLib.Scrapers.WMDb
             List<Movie> res = [];
             foreach (var item in _SearchMovie(keyt))
             {
-                res.Add((Movie)ConvertWMDBSearchMovie(item));
+                res.Add(ConvertWMDBSearchMovie(item));
             }
             return res;
         }

@@ -28,7 +28,7 @@ namespace eVideo.Pages
     public HandyControl.Controls.SimpleStackPanel SimpleStackPanel;
     public HandyControl.Controls.ScrollViewer ScrollViewer;
 
-    public static readonly DependencyProperty VerticalScrollRatioProperty = DependencyProperty.Register("VerticalScrollRatio", typeof (double), typeof (System.Windows.Controls.ScrollViewer), new PropertyMetadata((object) 0.0, new PropertyChangedCallback(PageMusicDetailsInfo.V_ScrollRatioChangedCallBack)));
+    public static readonly DependencyProperty VerticalScrollRatioProperty = DependencyProperty.Register("VerticalScrollRatio", typeof (double), typeof (System.Windows.Controls.ScrollViewer), new PropertyMetadata(0.0, new PropertyChangedCallback(PageMusicDetailsInfo.V_ScrollRatioChangedCallBack)));
 
     public PageMusicDetailsInfo()
     {
@@ -44,12 +44,12 @@ namespace eVideo.Pages
       };
 #pragma warning restore CA1416
       RotateTransform rotateTransform = new RotateTransform();
-      this.UIImage.RenderTransform = (Transform) rotateTransform;
+      this.UIImage.RenderTransform = rotateTransform;
       this.UIImage.RenderTransformOrigin = new System.Windows.Point(0.5, 0.5);
-      Storyboard.SetTarget((DependencyObject) doubleAnimation, (DependencyObject) this.UIImage);
-      Storyboard.SetTargetProperty((DependencyObject) doubleAnimation, new PropertyPath("RenderTransform.Angle", new object[0]));
+      Storyboard.SetTarget(doubleAnimation, this.UIImage);
+      Storyboard.SetTargetProperty(doubleAnimation, new PropertyPath("RenderTransform.Angle", new object[0]));
       doubleAnimation.RepeatBehavior = RepeatBehavior.Forever;
-      this.storyboardDisk.Children.Add((Timeline) doubleAnimation);
+      this.storyboardDisk.Children.Add(doubleAnimation);
       this.storyboardDisk.Begin();
       this.storyboardDisk.Pause();
       this.storyboardStyli = new Storyboard();
@@ -62,12 +62,12 @@ namespace eVideo.Pages
       };
 #pragma warning restore CA1416
       RotateTransform rotateTransform1 = new RotateTransform();
-      this.UIStyli.RenderTransform = (Transform) rotateTransform1;
+      this.UIStyli.RenderTransform = rotateTransform1;
       this.UIStyli.RenderTransformOrigin = new System.Windows.Point(0.5, 0.2);
-      rotateTransform1.Angle = (double) (ViewModelLocator.Instance.PageMusicPlayer.MediaElement.IsPlaying ? 0 : -35);
-      Storyboard.SetTarget((DependencyObject) doubleAnimation1, (DependencyObject) this.UIStyli);
-      Storyboard.SetTargetProperty((DependencyObject) doubleAnimation1, new PropertyPath("RenderTransform.Angle", new object[0]));
-      this.storyboardStyli.Children.Add((Timeline) doubleAnimation1);
+      rotateTransform1.Angle = ViewModelLocator.Instance.PageMusicPlayer.MediaElement.IsPlaying ? 0 : -35;
+      Storyboard.SetTarget(doubleAnimation1, this.UIStyli);
+      Storyboard.SetTargetProperty(doubleAnimation1, new PropertyPath("RenderTransform.Angle", new object[0]));
+      this.storyboardStyli.Children.Add(doubleAnimation1);
       this.storyboardStyli2 = new Storyboard();
 #pragma warning disable CA1416
       DoubleAnimation doubleAnimation2 = new DoubleAnimation()
@@ -77,9 +77,9 @@ namespace eVideo.Pages
         Duration = new Duration(TimeSpan.FromMilliseconds(500.0))
       };
 #pragma warning restore CA1416
-      Storyboard.SetTarget((DependencyObject) doubleAnimation2, (DependencyObject) this.UIStyli);
-      Storyboard.SetTargetProperty((DependencyObject) doubleAnimation2, new PropertyPath("RenderTransform.Angle", new object[0]));
-      this.storyboardStyli2.Children.Add((Timeline) doubleAnimation2);
+      Storyboard.SetTarget(doubleAnimation2, this.UIStyli);
+      Storyboard.SetTargetProperty(doubleAnimation2, new PropertyPath("RenderTransform.Angle", new object[0]));
+      this.storyboardStyli2.Children.Add(doubleAnimation2);
       this.Loaded += new RoutedEventHandler(this.PageMusicDetailsInfo_Loaded);
       this.Unloaded += new RoutedEventHandler(this.PageMusicDetailsInfo_Unloaded);
       this.LrcMouseWheelLockTimer = new Timer()
@@ -144,8 +144,8 @@ namespace eVideo.Pages
     {
       if (this.ForeTextBlock == null || !this.GetLrcIsInvalid())
         return;
-      double y = this.ForeTextBlock.TranslatePoint(new System.Windows.Point(), (UIElement) this.SimpleStackPanel).Y;
-      this.ScrollViewer.BeginAnimation(PageMusicDetailsInfo.VerticalScrollRatioProperty, (AnimationTimeline) new DoubleAnimation(y - this.ScrollViewer.ActualHeight / 2.0 + this.ForeTextBlock.ActualHeight * 2.0, (Duration) TimeSpan.FromSeconds(0.3)));
+      double y = this.ForeTextBlock.TranslatePoint(new System.Windows.Point(), this.SimpleStackPanel).Y;
+      this.ScrollViewer.BeginAnimation(PageMusicDetailsInfo.VerticalScrollRatioProperty, new DoubleAnimation(y - this.ScrollViewer.ActualHeight / 2.0 + this.ForeTextBlock.ActualHeight * 2.0, (Duration) TimeSpan.FromSeconds(0.3)));
     }
 
     private bool GetLrcIsInvalid()
@@ -156,7 +156,7 @@ namespace eVideo.Pages
     public double VerticalScrollRatio
     {
       get => (double) this.GetValue(PageMusicDetailsInfo.VerticalScrollRatioProperty);
-      set => this.SetValue(PageMusicDetailsInfo.VerticalScrollRatioProperty, (object) value);
+      set => this.SetValue(PageMusicDetailsInfo.VerticalScrollRatioProperty, value);
     }
 
     private static void V_ScrollRatioChangedCallBack(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -208,12 +208,12 @@ namespace eVideo.Pages
 
     private void SetLrcTextblokStyle(TextBlock text)
     {
-      text.Foreground = (System.Windows.Media.Brush) Application.Current.FindResource((object) "PrimaryTextBrush");
+      text.Foreground = (System.Windows.Media.Brush) Application.Current.FindResource("PrimaryTextBrush");
       text.FontWeight = FontWeights.Bold;
       text.FontSize = 20.0;
       if (this.ForeTextBlock != null && this.ForeTextBlock != text)
       {
-        this.ForeTextBlock.Foreground = (System.Windows.Media.Brush) System.Windows.Media.Brushes.Gray;
+        this.ForeTextBlock.Foreground = System.Windows.Media.Brushes.Gray;
         this.ForeTextBlock.FontWeight = FontWeights.Normal;
         this.ForeTextBlock.FontSize = 15.0;
       }

@@ -49,7 +49,7 @@ namespace eVideo.Pages
                                 series = MainDb.ORM.Queryable<Series>()
                                 .Where(i => i.ID.Equals(id))
                                 .First();
-                            }, (FrameworkElement)System.Windows.Application.Current.MainWindow, "");
+                            }, System.Windows.Application.Current.MainWindow, "");
                     }
                     else if (param is string posChar)
                     {
@@ -66,7 +66,7 @@ namespace eVideo.Pages
                                 series = MainDb.ORM.Queryable<Series>()
                                 .Where(i => i.Name == name)
                                 .First();
-                            }, (FrameworkElement)System.Windows.Application.Current.MainWindow, "");
+                            }, System.Windows.Application.Current.MainWindow, "");
                     }
                     if (series != null)
                     {

@@ -303,7 +303,7 @@ namespace eVideo.Server.Dbs
                 {
                     if (!Db.MainDb.ORM.Queryable<Series>().Where(i => i.Name == seriesName).Any())
                     {
-                        var sid = (int)Db.MainDb.ORM.Insertable(new Series()
+                        var sid = Db.MainDb.ORM.Insertable(new Series()
                         {
                             Name = seriesName,
                             Include = seriesName,
@@ -382,7 +382,7 @@ namespace eVideo.Server.Dbs
                 {
                     lock (locker)
                     {
-                        var sid = (int)Db.MainDb.ORM.Insertable(new Series()
+                        var sid = Db.MainDb.ORM.Insertable(new Series()
                         {
                             Name = seriesName,
                             Include = seriesName

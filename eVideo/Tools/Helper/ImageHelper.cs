@@ -228,7 +228,7 @@ namespace eVideo.Tools.Helper
             try
             {
                 stream = new System.IO.MemoryStream(Bytes);
-                return new Bitmap((System.Drawing.Image)new System.Drawing.Bitmap(stream));
+                return new Bitmap(new System.Drawing.Bitmap(stream));
             }
             catch (ArgumentNullException ex)
             {
