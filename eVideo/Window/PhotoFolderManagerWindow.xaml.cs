@@ -40,8 +40,7 @@ namespace eVideo.Window
         }
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            var flag = DialogHelper.ShowFolderDialog(out string path, "选择文件夹", "");
-            if (flag)
+            if (DialogHelper.ShowFolderDialog(out string path, "选择文件夹", ""))
             {
                 if (Folders.Any(i => i.FolderPath == path))
                 {

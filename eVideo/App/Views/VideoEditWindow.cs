@@ -179,10 +179,10 @@ namespace App.Views
                 {
                     if (this.EditMode == EditMode.Add)
                     {
-                        bool flag = AppContext.bqa().qu.Queryable<Video>()
+                        bool isExists = AppContext.bqa().qu.Queryable<Video>()
                             .Where(v => v.Path == this.ViewModel.CurrentVideo.Path)
                             .Any();
-                        if (flag && MessageBox.Ask(
+                        if (isExists && MessageBox.Ask(
                                 ResourceStrings.pj(-1785797887) +
                                 this.ViewModel.CurrentVideo.Path,
                                 null) != MessageBoxResult.OK)
@@ -197,10 +197,10 @@ namespace App.Views
                 {
                     if (this.EditMode == EditMode.Add)
                     {
-                        bool flag = AppContext.bqa().qu.Queryable<Video>()
+                        bool isExists = AppContext.bqa().qu.Queryable<Video>()
                             .Where(v => v.Name == this.ViewModel.CurrentVideo.Name)
                             .Any();
-                        if (flag && MessageBox.Ask(
+                        if (isExists && MessageBox.Ask(
                                 ResourceStrings.pj(-1785797828) +
                                 this.ViewModel.CurrentVideo.Name,
                                 null) != MessageBoxResult.OK)
@@ -298,9 +298,8 @@ namespace App.Views
 
         private void DeleteButton_Click(object sender, RoutedEventArgs e)
         {
-            bool flag = true;
             if (this.ViewModel.CurrentVideo.Delete(this.EditMode != EditMode.Add,
-                    this.DeleteFilesCheckBox.IsChecked == flag))
+                    this.DeleteFilesCheckBox.IsChecked == true))
             {
                 this.EditMode = EditMode.Deleted;
                 base.Close();

@@ -44,8 +44,7 @@ namespace App.Views
 		private void AddSeasonButton_Click(object sender, RoutedEventArgs e)
 		{
 			string seasonName = this.SeasonNameBox.Text.Trim();
-			bool flag = StringHelper.IsEmpty(seasonName);
-			if (flag)
+			if (StringHelper.IsEmpty(seasonName))
 			{
 				HandyControl.Controls.MessageBox.Error(ResourceStrings.Get(-1785797370), null);
 			}
@@ -70,8 +69,7 @@ namespace App.Views
 		private void RemoveSeasonButton_Click(object sender, RoutedEventArgs e)
 		{
 			VideoWebSeasonInfo currentSeason = this.viewModel.VideoWebSeasonInfoCollection.Where((VideoWebSeasonInfo o) => o.IsCurrent).FirstOrDefault<VideoWebSeasonInfo>();
-			bool flag = currentSeason != null;
-			if (flag)
+			if (currentSeason != null)
 			{
 				this.viewModel.VideoWebSeasonInfoCollection.Remove(currentSeason);
 				this.viewModel.CurrentSeason = this.viewModel.VideoWebSeasonInfoCollection.FirstOrDefault<VideoWebSeasonInfo>();
@@ -82,8 +80,7 @@ namespace App.Views
 		{
 			this.BatchPopup.IsOpen = false;
 			string input = this.BatchInputBox.Text;
-			bool flag = StringHelper.IsEmpty(input);
-			if (!flag)
+			if (!StringHelper.IsEmpty(input))
 			{
 				string[] array = input.Split(new string[]
 				{
@@ -92,12 +89,10 @@ namespace App.Views
 				for (int i = 0; i < array.Length; i++)
 				{
 					string line = array[i];
-					bool flag2 = !StringHelper.IsEmpty(line);
-					if (flag2)
+					if (!StringHelper.IsEmpty(line))
 					{
 						string videoFilePath = line.Replace(ResourceStrings.Get(-1785812084), string.Empty).Trim();
-						bool flag3 = this.viewModel.CurrentSeason != null && !this.viewModel.CurrentSeason.VideoFileCollection.Any((string m) => m == videoFilePath);
-						if (flag3)
+						if (this.viewModel.CurrentSeason != null && !this.viewModel.CurrentSeason.VideoFileCollection.Any((string m) => m == videoFilePath))
 						{
 							this.viewModel.CurrentSeason.VideoFileCollection.Add(videoFilePath);
 						}
@@ -109,16 +104,14 @@ namespace App.Views
 
 		private void DeleteSelectedButton_Click(object sender, RoutedEventArgs e)
 		{
-			bool flag = this.FileListBox.SelectedItems.Count > 0;
-			if (flag)
+			if (this.FileListBox.SelectedItems.Count > 0)
 			{
 				List<string> list = new List<string>();
 				foreach (object obj in this.FileListBox.SelectedItems)
 				{
 					list.Add(obj.ToString());
 				}
-				bool flag2 = HandyControl.Controls.MessageBox.Ask(string.Format(ResourceStrings.Get(-1785797351), list.Count), null) == MessageBoxResult.OK;
-				if (flag2)
+				if (HandyControl.Controls.MessageBox.Ask(string.Format(ResourceStrings.Get(-1785797351), list.Count), null) == MessageBoxResult.OK)
 				{
 					foreach (string item in list)
 					{
@@ -130,8 +123,7 @@ namespace App.Views
 
 		private void ClearFilesButton_Click(object sender, RoutedEventArgs e)
 		{
-			bool flag = HandyControl.Controls.MessageBox.Ask(ResourceStrings.Get(-1785796926) + this.viewModel?.CurrentSeason?.SeasonName + ResourceStrings.Get(-1785796909), null) == MessageBoxResult.OK;
-			if (flag)
+			if (HandyControl.Controls.MessageBox.Ask(ResourceStrings.Get(-1785796926) + this.viewModel?.CurrentSeason?.SeasonName + ResourceStrings.Get(-1785796909), null) == MessageBoxResult.OK)
 			{
 				this.viewModel?.CurrentSeason?.VideoFileCollection?.Clear();
 			}
@@ -149,8 +141,7 @@ namespace App.Views
 
 		private void GenerateButton_Click(object sender, RoutedEventArgs e)
 		{
-			bool flag = StringHelper.IsEmpty(this.PrefixBox.Text) || StringHelper.IsEmpty(this.SuffixBox.Text);
-			if (flag)
+			if (StringHelper.IsEmpty(this.PrefixBox.Text) || StringHelper.IsEmpty(this.SuffixBox.Text))
 			{
 				HandyControl.Controls.MessageBox.Error(ResourceStrings.Get(-1785796894), null);
 			}
@@ -165,8 +156,7 @@ namespace App.Views
 
 		private void SaveButton_Click(object sender, RoutedEventArgs e)
 		{
-			bool flag = this.viewModel.VideoWebSeasonInfoCollection.Count < 1;
-			if (flag)
+			if (this.viewModel.VideoWebSeasonInfoCollection.Count < 1)
 			{
 				HandyControl.Controls.MessageBox.Error(ResourceStrings.Get(-1785796871), null);
 			}
@@ -175,8 +165,7 @@ namespace App.Views
 				try
 				{
 					this.IsSaving = true;
-					bool flag2 = this.viewModel.VideoWebSeasonInfoCollection.Count > 0;
-					if (flag2)
+					if (this.viewModel.VideoWebSeasonInfoCollection.Count > 0)
 					{
 						IComparer<string> sorter = new NaturalStringComparer();
 						foreach (VideoWebSeasonInfo m in this.viewModel.VideoWebSeasonInfoCollection)
@@ -318,30 +307,26 @@ namespace App.Views
 
 		public void SavePerson()
 		{
-			bool flag = string.IsNullOrWhiteSpace(this.viewModel.CurrentPerson.Name);
-			if (flag)
+			if (string.IsNullOrWhiteSpace(this.viewModel.CurrentPerson.Name))
 			{
 				HandyControl.Controls.MessageBox.Show(ResourceStrings.Get(-1785815606), null, MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None);
 			}
 			else
 			{
 				this.viewModel.CurrentPerson.Name = this.viewModel.CurrentPerson.Name.Trim();
-				bool flag2 = this.GetEditMode() == EditMode.Add;
-				if (flag2)
+				if (this.GetEditMode() == EditMode.Add)
 				{
 					bool success = AppContext.GetInstance().Db.Queryable<Person>().Any((Person o) => o.Name.Contains(this.viewModel.CurrentPerson.Name));
 					if (success)
 					{
-						bool flag3 = HandyControl.Controls.MessageBox.Ask(ResourceStrings.Get(-1785815585) + this.viewModel.CurrentPerson.Name + ResourceStrings.Get(-1785815566), null) != MessageBoxResult.OK;
-						if (flag3)
+						if (HandyControl.Controls.MessageBox.Ask(ResourceStrings.Get(-1785815585) + this.viewModel.CurrentPerson.Name + ResourceStrings.Get(-1785815566), null) != MessageBoxResult.OK)
 						{
 							return;
 						}
 					}
 				}
 				string sourcePath = this.viewModel.CurrentPerson.Image;
-				bool flag4 = this.GetEditMode() == EditMode.Add;
-				if (flag4)
+				if (this.GetEditMode() == EditMode.Add)
 				{
 					this.viewModel.CurrentPerson = AppContext.GetInstance().Db.Insertable<Person>(this.viewModel.CurrentPerson).ExecuteReturnEntity();
 				}
@@ -349,14 +334,12 @@ namespace App.Views
 				{
 					AppContext.GetInstance().Db.Updateable<Person>(this.viewModel.CurrentPerson).ExecuteCommand();
 				}
-				bool flag5 = !string.IsNullOrWhiteSpace(this.viewModel.CurrentPerson.Image);
-				if (flag5)
+				if (!string.IsNullOrWhiteSpace(this.viewModel.CurrentPerson.Image))
 				{
 					try
 					{
 						string destPath = ImagePathResolver.GetPersonImagePath((int)this.viewModel.CurrentPerson.ID);
-						bool flag6 = destPath != sourcePath;
-						if (flag6)
+						if (destPath != sourcePath)
 						{
 							ImageFileManager.CopyFile(sourcePath, destPath, true);
 						}
@@ -365,13 +348,11 @@ namespace App.Views
 					{
 					}
 				}
-				bool flag8 = AppHost.Instance.PagePersonMainPanel.PersonCollection != null;
-				if (flag8)
+				if (AppHost.Instance.PagePersonMainPanel.PersonCollection != null)
 				{
 					for (int i = 0; i < AppHost.Instance.PagePersonMainPanel.PersonCollection.Count; i++)
 					{
-						bool flag9 = AppHost.Instance.PagePersonMainPanel.PersonCollection[i].ID == this.viewModel.CurrentPerson.ID;
-						if (flag9)
+						if (AppHost.Instance.PagePersonMainPanel.PersonCollection[i].ID == this.viewModel.CurrentPerson.ID)
 						{
 							AppHost.Instance.PagePersonMainPanel.PersonCollection[i] = (this.viewModel.CurrentPerson.Clone() as Person);
 							break;
@@ -380,8 +361,7 @@ namespace App.Views
 				}
 				long? num = AppHost.Instance.PagePersonDetailsInfo.CurrentPerson?.ID;
 				long id = this.viewModel.CurrentPerson.ID;
-				bool flag10 = num.GetValueOrDefault() == id && num != null;
-				if (flag10)
+				if (num.GetValueOrDefault() == id && num != null)
 				{
 					AppHost.Instance.PagePersonDetailsInfo.CurrentPerson = (this.viewModel.CurrentPerson.Clone() as Person);
 				}
@@ -397,8 +377,7 @@ namespace App.Views
 
 		private void DeleteButton_Click(object sender, RoutedEventArgs e)
 		{
-			bool flag = HandyControl.Controls.MessageBox.Ask(ResourceStrings.Get(-1785815675) + this.viewModel.CurrentPerson.Name + ResourceStrings.Get(-1785815660), ResourceStrings.Get(-1785811286)) == MessageBoxResult.OK;
-			if (flag)
+			if (HandyControl.Controls.MessageBox.Ask(ResourceStrings.Get(-1785815675) + this.viewModel.CurrentPerson.Name + ResourceStrings.Get(-1785815660), ResourceStrings.Get(-1785811286)) == MessageBoxResult.OK)
 			{
 				AppContext.GetInstance().DeletePerson(this.viewModel.CurrentPerson);
 				AppHost.Instance.PagePersonMainPanel.PersonCollection.Remove(AppHost.Instance.PagePersonMainPanel.PersonCollection.Where((Person o) => o.Name == this.viewModel.CurrentPerson.Name).FirstOrDefault<Person>());
@@ -410,13 +389,11 @@ namespace App.Views
 
 		private void UpdateTitle()
 		{
-			bool flag = this.editMode == EditMode.Add;
-			if (flag)
+			if (this.editMode == EditMode.Add)
 			{
 				base.Title = ResourceStrings.Get(-1785816022);
 			}
-			bool flag2 = this.editMode == EditMode.Edit;
-			if (flag2)
+			if (this.editMode == EditMode.Edit)
 			{
 				base.Title = ResourceStrings.Get(-1785820245) + this.viewModel.CurrentPerson.Name + ResourceStrings.Get(-1785816007);
 				this.viewModel.IsEditModel = true;

@@ -18,8 +18,8 @@ namespace eVideo.UserControl.Channel
             {
                 if (e.NewValue is bool)
                 {
-                    bool flag = (bool)e.NewValue;
-                    UIBorder.Background = flag ? new SolidColorBrush((System.Windows.Media.Color)Application.Current.FindResource("PrimaryColor")) : new SolidColorBrush(System.Windows.Media.Color.FromRgb(88, 88, 88));
+                    bool isSelected = (bool)e.NewValue;
+                    UIBorder.Background = isSelected ? new SolidColorBrush((System.Windows.Media.Color)Application.Current.FindResource("PrimaryColor")) : new SolidColorBrush(System.Windows.Media.Color.FromRgb(88, 88, 88));
                 }
             }
         }

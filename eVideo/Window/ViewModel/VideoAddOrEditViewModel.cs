@@ -397,14 +397,14 @@ namespace eVideo.Window.ViewModel
 			{
 				Lazy<RelayCommand> lazy = new Lazy<RelayCommand>(() => new RelayCommand(delegate
 				{
-					bool flag = false;
+					bool isPathSelected = false;
 					if (CurrentVideo.VideoType == VideoDBType.TVShow)
 					{
 						string path;
 						if (DialogHelper.ShowFolderDialog(out path))
 						{
 							CurrentVideo.Path = path;
-							flag = true;
+							isPathSelected = true;
 						}
 					}
 					else
@@ -413,10 +413,10 @@ namespace eVideo.Window.ViewModel
 						if (VideoCenter.OpenSelectVideoFileDialog(out path))
 						{
 							CurrentVideo.Path = path;
-							flag = true;
+							isPathSelected = true;
 						}
 					}
-					if (flag)
+					if (isPathSelected)
 					{
 						VideoNfoCenter.GetNFOInfoWithSetVideo(CurrentVideo, isAsk: true);
 					}
