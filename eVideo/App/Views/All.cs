@@ -604,8 +604,8 @@ namespace App.Views
 		public MainWindow2()
 		{
 			InitializeComponent();
-			base.Width = AppContext.bpz().MainWindowWidth;
-			base.Height = AppContext.bpz().MainWindowHeight;
+			base.Width = AppContext.GetSettings().MainWindowWidth;
+			base.Height = AppContext.GetSettings().MainWindowHeight;
 		}
 		
 		protected override void OnContentRendered(EventArgs e)
@@ -617,12 +617,12 @@ namespace App.Views
 			AppHost.Instance.PageVideoMainPanelViewModel.agz(ResourceStrings.pj(-1785812498));
 			InitializePages();
 			AppContext.yc(null);
-			if (AppContext.bpz().IsAutoScanEnabled)
+			if (AppContext.GetSettings().IsAutoScanEnabled)
 			{
 				AppContext.yd(false);
 			}
 
-			if (AppContext.bpz().IsCheckNewVersion && ImagePathResolver.boo())
+			if (AppContext.GetSettings().IsCheckNewVersion && ImagePathResolver.boo())
 			{
 				HandyControl.Controls.Growl.Ask(
 					ResourceStrings.pj(-1785812487),
@@ -638,8 +638,8 @@ namespace App.Views
 			{
 				base.WindowState = WindowState.Normal;
 			}
-			AppContext.bpz().MainWindowWidth = base.Width;
-			AppContext.bpz().MainWindowHeight = base.Height;
+			AppContext.GetSettings().MainWindowWidth = base.Width;
+			AppContext.GetSettings().MainWindowHeight = base.Height;
 			base.OnClosing(e);
 		}
 		

@@ -45,9 +45,9 @@ namespace App.Views
 
             AppContext.yc();
             Current.MainWindow = new MainWindow2();
-            if (AppContext.bpz().Skin != SkinType.Dark)
+            if (AppContext.GetSettings().Skin != SkinType.Dark)
             {
-                this.ApplySkin(AppContext.bpz().Skin);
+                this.ApplySkin(AppContext.GetSettings().Skin);
             }
 
             try

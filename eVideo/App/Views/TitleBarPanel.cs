@@ -48,10 +48,10 @@ namespace App.Views
                 if (btn.Tag is SkinType skin)
                 {
                     this.ThemePopup.IsOpen = false;
-                    if (skin.Equals(AppContext.bpz().Skin))
+                    if (skin.Equals(AppContext.GetSettings().Skin))
                         return;
 
-                    AppContext.bpz().Skin = skin;
+                    AppContext.GetSettings().Skin = skin;
                     AppContext.yd();
                     ((SingleInstanceApp)Application.Current).ApplySkin(skin);
                 }

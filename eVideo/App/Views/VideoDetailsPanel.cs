@@ -49,7 +49,7 @@ namespace App.Views
             Button btn = obj as Button;
 
             AppHost.Instance.PageVideoDetailsInfo.CurrentVideo.ABCDE = btn.Content.ToString();
-            AppContext.bqa().qu.Updateable<Video>(AppHost.Instance.PageVideoDetailsInfo.CurrentVideo).UpdateColumns(it => it.ABCDE).ExecuteCommand();
+            AppContext.GetDatabase().SugarClient.Updateable<Video>(AppHost.Instance.PageVideoDetailsInfo.CurrentVideo).UpdateColumns(it => it.ABCDE).ExecuteCommand();
         }
 
         internal void RefreshDetailsContent()

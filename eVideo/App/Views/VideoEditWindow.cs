@@ -179,7 +179,7 @@ namespace App.Views
                 {
                     if (this.EditMode == EditMode.Add)
                     {
-                        bool isExists = AppContext.bqa().qu.Queryable<Video>()
+                        bool isExists = AppContext.GetDatabase().SugarClient.Queryable<Video>()
                             .Where(v => v.Path == this.ViewModel.CurrentVideo.Path)
                             .Any();
                         if (isExists && MessageBox.Ask(
@@ -197,7 +197,7 @@ namespace App.Views
                 {
                     if (this.EditMode == EditMode.Add)
                     {
-                        bool isExists = AppContext.bqa().qu.Queryable<Video>()
+                        bool isExists = AppContext.GetDatabase().SugarClient.Queryable<Video>()
                             .Where(v => v.Name == this.ViewModel.CurrentVideo.Name)
                             .Any();
                         if (isExists && MessageBox.Ask(
@@ -230,7 +230,7 @@ namespace App.Views
             if (this.EditMode == EditMode.Add)
             {
                 this.ViewModel.CurrentVideo
-                    = AppContext.bqa().qu.Insertable(this.ViewModel.CurrentVideo)
+                    = AppContext.GetDatabase().SugarClient.Insertable(this.ViewModel.CurrentVideo)
                         .ExecuteReturnEntity();
                 if (this.ViewModel.CurrentVideo.VideoType ==
                     VideoDBType.URLTVShow)
@@ -250,7 +250,7 @@ namespace App.Views
             }
             else
             {
-                AppContext.bqa().qu.Updateable(this.ViewModel.CurrentVideo)
+                AppContext.GetDatabase().SugarClient.Updateable(this.ViewModel.CurrentVideo)
                     .ExecuteCommand();
             }
 
@@ -273,10 +273,10 @@ namespace App.Views
             if (!StringHelper.nd(this.ViewModel.CurrentVideo.GroupName))
             {
                 string groupName = this.ViewModel.CurrentVideo.GroupName.Trim();
-                if (!AppContext.bqa().qu.Queryable<Series>()
+                if (!AppContext.GetDatabase().SugarClient.Queryable<Series>()
                         .Where(s => s.Name == groupName).Any())
                 {
-                    AppContext.bqa().qu.Insertable(new Series
+                    AppContext.GetDatabase().SugarClient.Insertable(new Series
                     {
                         Name = groupName, Include = groupName
                     }).ExecuteCommand();
@@ -310,7 +310,7 @@ namespace App.Views
         {
             ((ComboBox)this.GroupComboBox).IsDropDownOpen = false;
             ObservableCollection<string> seriesAll
-                = AppContext.bqa().qv(this.ViewModel.CurrentVideo.GroupName, true);
+                = AppContext.GetDatabase().qv(this.ViewModel.CurrentVideo.GroupName, true);
             if (seriesAll != null)
             {
                 this.ViewModel.SeriesList = seriesAll;

@@ -78,7 +78,7 @@ namespace App.Views
         /// </summary>
         public void OnMouseWheel(object obj, MouseWheelEventArgs e)
         {
-            if (!AppContext.bpz().IsVideoMainPageLoadModePageSplitAutoJump)
+            if (!AppContext.GetSettings().IsVideoMainPageLoadModePageSplitAutoJump)
                 return;
             if (this.isAtBottom)
             {
@@ -101,10 +101,10 @@ namespace App.Views
                 this.BackToTopToggle.Visibility = Visibility.Visible;
             }
 
-            switch (AppContext.bpz().VideoMainPageLoadMode)
+            switch (AppContext.GetSettings().VideoMainPageLoadMode)
             {
                 case VideoPageLoadMode.PageSplit:
-                    if (!AppContext.bpz().IsVideoMainPageLoadModePageSplitAutoJump)
+                    if (!AppContext.GetSettings().IsVideoMainPageLoadModePageSplitAutoJump)
                         return;
                     bool num = (args.VerticalOffset + this.ContentScrollViewer.ViewportHeight) / args.ExtentHeight >= 0.9999;
                     this.isAtBottom = num;
@@ -117,7 +117,7 @@ namespace App.Views
             }
 
             //图片加载优化
-            if (AppContext.bpz().VideoMainPageLoadMode == VideoPageLoadMode.LazyLoad)
+            if (AppContext.GetSettings().VideoMainPageLoadMode == VideoPageLoadMode.LazyLoad)
             {
                 this.scrollDistance += Math.Abs(args.VerticalChange);
                 if (this.scrollDistance > 250)
@@ -130,7 +130,7 @@ namespace App.Views
             if (((MainWindow2)Application.Current.MainWindow).GetNavigator().bnh() != PageNavigator.PageKind.VideoMain)
                 return;
 
-            if (AppContext.bpz().VideoMainPageLoadMode != VideoPageLoadMode.LazyLoad)
+            if (AppContext.GetSettings().VideoMainPageLoadMode != VideoPageLoadMode.LazyLoad)
                 return;
 
             this.scrollDistance = 0;
