@@ -357,14 +357,6 @@ namespace eVideo.Pages.ViewModel
         public void JumpAsync(int index)
         {
             PageJumpHelper.JumpShowWaitDialogAsync(index);
-            //重置系列封面（如果指定目录没有存在封面，则从视频选择第一个封面进行保存）
-            foreach (var item in PageJumpHelper.Collection)
-            {
-                if (!File.Exists(item.Image))
-                {
-                    VideoSeriesCenter.SaveSeriesPosterByHasVideoPoster(item);
-                }
-            }
         }
 
         /// <summary>
@@ -374,6 +366,14 @@ namespace eVideo.Pages.ViewModel
         {
             //初始化PageJumpHelper
             PageJumpHelper = new SqlSugarJumpHelper<Series>(() => { return QueryHelper.GetSugarQueryable(); }, () => { return PageSize; }, View);
+            //重置系列封面（如果指定目录没有存在封面，则从视频选择第一个封面进行保存）：在后台加入每一项时检查
+            PageJumpHelper.ContinueWithByJumpingAddItem = item =>
+            {
+                if (!File.Exists(item.Image))
+                {
+                    VideoSeriesCenter.SaveSeriesPosterByHasVideoPoster(item);
+                }
+            };
         }
 
         #endregion
