@@ -19,7 +19,8 @@ public class MovieNfo : BaseNfoItem
             NfoPath = path;
 
             var parse = new NfoParse();
-            parse.LoadXml(path);
+            if (!parse.LoadXml(path))
+                return false;
             parse.GetVideoBaseInfo(this);
 
 

@@ -13,7 +13,8 @@ public class TvShowNfo : BaseNfoItem
         {
             NfoPath = path;
             var parse = new NfoParse();
-            parse.LoadXml(path);
+            if (!parse.LoadXml(path))
+                return false;
             parse.GetVideoBaseInfo(this);
         }
         catch (Exception)

@@ -107,11 +107,12 @@ public class NfoTests : IDisposable
     }
 
     [Fact]
-    public void ParseNfo_MissingFile_LeavesItemEmpty()
+    public void ParseNfo_MissingFile_FailsAndLeavesItemEmpty()
     {
         var nfo = new MovieNfo();
 
-        nfo.ParseNfo(Path.Combine(dir, "none.nfo"));
+        Assert.False(nfo.ParseNfo(Path.Combine(dir, "none.nfo")));
+        Assert.False(new TvShowNfo().ParseNfo(Path.Combine(dir, "none.nfo")));
 
         Assert.Equal("", nfo.Title);
         Assert.Empty(nfo.Genres);
