@@ -38,9 +38,9 @@ namespace ScraperLib.Scrapers.AniList
 
         public class Startdate
         {
-            public int year { get; set; }
-            public int month { get; set; }
-            public int day { get; set; }
+            public int? year { get; set; }
+            public int? month { get; set; }
+            public int? day { get; set; }
         }
     }
 }

@@ -24,6 +24,17 @@ public class ScraperJobTests
     }
 
     [Fact]
+    public void TvShow_AniList_SearchKeepsAnUpcomingShowWithoutYear()
+    {
+        var site = new FakeSite(_ => """{"data":{"Page":{"media":[{"id":1,"title":{"native":"新番"},"coverImage":{"large":"https://s4.anilist.co/l.jpg"},"startDate":{"year":null,"month":null,"day":null}},{"id":2,"title":{"native":"旧番"},"coverImage":{"large":""},"startDate":{"year":2022,"month":10,"day":8}}]}}}""");
+        using var client = FakeSite.Client(ScraperMediaType.TvShow, ScraperServerProvider.AniList, site);
+
+        var found = client.SearchTvShow("番");
+
+        Assert.Equal([("新番", ""), ("旧番", "2022")], found.Select(i => (i.Title, i.Year)));
+    }
+
+    [Fact]
     public void Person_So360_DecodesUnicodeAnswer()
     {
         var site = new FakeSite(_ => """{"code":0,"data":{"artist":{"title":"\u5468\u661f\u9a70","alias":"星爷","area":"中国香港","birth":"1962-06-22","xingzuo":"巨蟹座","cover":"https:\/\/p.ssl.qhimg.com\/a.jpg"}}}""");
