@@ -259,8 +259,8 @@ namespace eVideo.Server.Dbs
         {
             try
             {
-                File.Delete(AppPathInfo.GetAlbumPoster(currentAlbum));
                 GetDeleteableAlbum(currentAlbum).ExecuteCommand();
+                File.Delete(AppPathInfo.GetAlbumPoster(currentAlbum));
             }
             catch
             {
